@@ -1,0 +1,51 @@
+using System;
+using Protos;
+using BRIBEVEL.Kart.Client.Networking.Client;
+using BRIBEVEL.Kart.Client.Networking.Request;
+
+namespace BRIBEVEL.Kart.Client.Metagame
+{
+    public class TaskClient
+    {
+        private readonly MetagameClientQueue queue;
+        private readonly MetagameClient client;
+
+        public TaskClient(MetagameClientQueue queue, MetagameClient client)
+        {
+            this.queue = queue;
+            this.client = client;
+        }
+        
+        /// <summary>
+        /// A null reply calls neither callback.
+        /// </summary>
+        public void GetAvailableTasks(Action<TaskScoreResponse> success, Action<string> failure = null)
+        {
+            queue.Request<TaskScoreResponse>("metagame.taskHandler.availableTasksRanking",
+                null, res =>
+                {
+                    if (res != null)
+                    {
+                        success?.Invoke(res);
+                    }
+                }, (code, message) =>
+                {
+                    failure?.Invoke(code);
+                });
+        }
+        
+        /// <summary>
+        /// Score updates arrive as pushes on this route until unsubscribed.
+        /// </summary>
+        public void SubscribeToTasks(Action<TaskScoreUpdate> callback)
+        {
+            client.Subscribe("metagame.task.scoreUpdate", callback);
+        }
+
+        public void UnsubscribeToTasks()
+        {
+            // The unsubscribe route is not the route passed to Subscribe above.
+            client.Unsubscribe("metagame.taskHandler.taskSubscriber");
+        }
+    }
+}
