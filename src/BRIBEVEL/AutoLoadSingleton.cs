@@ -8,7 +8,7 @@ namespace BRIBEVEL
     /// it can be removed in generic release builds assuming the inheriting class uses preprocessor flags
     /// </summary>
     /// <typeparam name="T"></typeparam>
-    public abstract class AutoLoadSingleton<T> : Singleton<T> where T : MonoBehaviour
+    public abstract partial class AutoLoadSingleton<T> : Singleton<T> where T : MonoBehaviour
     {
         /// <summary>
         /// Native code may perform work during the shutdown process

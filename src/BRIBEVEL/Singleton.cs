@@ -68,7 +68,7 @@ namespace BRIBEVEL
         }
     }
 
-    public abstract class AutoLoadSingleton<T> : Singleton<T>
+    public abstract partial class AutoLoadSingleton<T> : Singleton<T>
         where T : MonoBehaviour
     {
         protected virtual void Awake()

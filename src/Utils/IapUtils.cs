@@ -1,16 +1,8 @@
 using System.Collections.Generic;
 using BRIBEVEL.Kart.Client.Metagame;
-using BRIBEVEL.Modules.UIModule;
 using UnityEngine;
 
-using BRIBEVEL.Kart.Players;
-using BRIBEVEL.Kart.Competitions;
 using BRIBEVEL.Modules.Iap;
-using BRIBEVEL.Kart.Cars;
-using BRIBEVEL.Kart.Waifus;
-using BRIBEVEL.Kart.Resources;
-using BRIBEVEL.Modules.ReplayModule;
-using BRIBEVEL.Kart.Tutorial;
 
 namespace BRIBEVEL.Kart.Utils
 {

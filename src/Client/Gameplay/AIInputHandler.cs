@@ -1,5 +1,4 @@
 using System.Collections;
-using Multiverse.Gameplay;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Utils;
 using UnityEngine;

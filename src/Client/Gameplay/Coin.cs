@@ -1,4 +1,3 @@
-using Multiverse.Gameplay;
 using BRIBEVEL.Kart.Utils;
 using UnityEngine;
 

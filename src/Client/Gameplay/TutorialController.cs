@@ -1,6 +1,5 @@
 using System.Collections;
 using BRIBEVEL.Kart.Client.Metagame;
-using BRIBEVEL.Kart.Client.Metagame.GameMode;
 using BRIBEVEL.Kart.Client.UI.Gameplay;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BRIBEVEL.Kart.Client.Common;
 using System.Collections;
 using UnityEngine;
 

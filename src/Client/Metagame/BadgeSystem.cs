@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BRIBEVEL.Kart.Client.Config;
 using BRIBEVEL.Kart.Client.UI.Common;
 using UnityEngine;
 

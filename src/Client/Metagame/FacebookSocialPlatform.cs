@@ -1,4 +1,3 @@
-using BRIBEVEL.Kart.Client.Metagame.Facebook;
 
 namespace BRIBEVEL.Kart.Client.Metagame {
   public class FacebookSocialPlatform : SocialPlatform<FacebookPlatform> {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Client.Services;
 using BRIBEVEL.Kart.Utils;
 
 namespace BRIBEVEL.Kart.Client.Metagame

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Protos;
-using BRIBEVEL.Kart.Client.Core;
 
 namespace BRIBEVEL.Kart.Client.Metagame
 {

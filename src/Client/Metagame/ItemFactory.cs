@@ -1,4 +1,3 @@
-using BRIBEVEL.Kart.Client.Config;
 using UnityEngine;
 
 namespace BRIBEVEL.Kart.Client.Metagame {

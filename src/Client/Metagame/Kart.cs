@@ -1,5 +1,4 @@
 using System;
-using BRIBEVEL.Kart.Client.Config;
 using BRIBEVEL.Kart.Utils;
 using UnityEngine;
 

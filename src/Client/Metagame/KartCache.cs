@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Protos;
-using BRIBEVEL.Kart.Client.Core;
 using BRIBEVEL.Kart.Utils;
 using Kart = BRIBEVEL.Kart.Client.Metagame.Kart;
 using Random = UnityEngine.Random;

@@ -1,5 +1,4 @@
 using System;
-using BRIBEVEL.Kart.Client.Config;
 using UnityEngine;
 
 namespace BRIBEVEL.Kart.Client.Metagame {

@@ -1,4 +1,3 @@
-using BRIBEVEL.Kart.UI;
 using UnityEngine;
 
 namespace BRIBEVEL.Kart.Client.Metagame

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BRIBEVEL.Kart.Utils.Analytics;
-using BRIBEVEL.Kart.UI;
 
 namespace BRIBEVEL.Kart.Client.Metagame
 {

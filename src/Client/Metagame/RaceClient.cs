@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Protos;
-using BRIBEVEL.Kart.Client.Networking.Client;
-using BRIBEVEL.Kart.Client.Networking.Request;
 using BRIBEVEL.Kart.Utils.Analytics;
 
 namespace BRIBEVEL.Kart.Client.Metagame

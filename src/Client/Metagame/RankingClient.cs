@@ -1,7 +1,5 @@
 using System;
 using Protos;
-using BRIBEVEL.Kart.Client.Networking.Client;
-using BRIBEVEL.Kart.Client.Networking.Request;
 
 namespace BRIBEVEL.Kart.Client.Metagame
 {

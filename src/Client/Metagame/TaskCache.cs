@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Google.Protobuf.Collections;
-using BRIBEVEL.Exceptions;
 using BRIBEVEL.Kart.Utils;
 using BRIBEVEL.Kart.Utils.Analytics;
 using UnityEngine;

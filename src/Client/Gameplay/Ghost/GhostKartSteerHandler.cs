@@ -1,5 +1,4 @@
 using UnityEngine;
-using BRIBEVEL.Kart.Client.Gameplay.Kart;
 
 
 namespace BRIBEVEL.Kart.Client.Gameplay.Ghost

@@ -1,8 +1,6 @@
 using Pitaya;
 using System;
 using System.Threading;
-using BRIBEVEL.Kart.Client.Metagame.Event;
-using BRIBEVEL.Kart.Protocol;
 using BRIBEVEL.Kart.Utils;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using UnityEngine;

@@ -1,7 +1,6 @@
 #region
 
 using System;
-using BRIBEVEL.Kart.Client.Gameplay.Kart;
 using BRIBEVEL.Kart.Utils;
 using UnityEngine;
 

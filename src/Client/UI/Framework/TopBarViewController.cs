@@ -6,7 +6,6 @@ using BRIBEVEL.Kart.Client.UI.GenericPopup;
 using BRIBEVEL.Kart.Client.UI.MainMenu;
 using BRIBEVEL.Kart.Client.UI.Store;
 using UnityEngine;
-using Source.Client.Metagame;
 using BRIBEVEL.Kart.Utils;
 
 namespace BRIBEVEL.Kart.Client.UI.Framework

@@ -3,7 +3,6 @@ using System.Collections;
 using DG.Tweening;
 using BRIBEVEL.Kart.Client.Gameplay;
 using BRIBEVEL.Kart.Client.Metagame;
-using BRIBEVEL.Kart.Client.UI.Gameplay.Intro;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using BRIBEVEL.Kart.Utils;
 using UnityEngine;

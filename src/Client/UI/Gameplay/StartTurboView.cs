@@ -1,7 +1,6 @@
 using System;
 using BRIBEVEL.Kart.Client.Gameplay;
 using BRIBEVEL.Kart.Client.UI.Tutorial;
-using BRIBEVEL.Kart.Client.UI.UIEffects;
 using BRIBEVEL.Kart.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 namespace BRIBEVEL.Kart.Client.UI.MainMenu
 {
     using UnityEngine;
-    using BRIBEVEL.Kart.Utils.Extension;
 
     /// <summary>
     /// Holds one featured kart at its spawn point, turned half a turn around the vertical axis.

@@ -5,7 +5,6 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
     using BRIBEVEL.Kart.Client.UI.Common;
     using UnityEngine;
     using UnityEngine.UI;
-    using BRIBEVEL.Kart.Utils.Extension;
 
     /// <summary>
     /// Garage screen: finds the scene's camera and spawn points and plays the currency reward

@@ -1,6 +1,5 @@
 using System;
 using BRIBEVEL.Kart.Utils;
-using UI.extra;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System;
-using LocalizationKeys;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Client.UI.Common;
 using BRIBEVEL.Kart.Utils;

@@ -3,7 +3,6 @@ using BRIBEVEL.Kart;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using BRIBEVEL.Kart.Utils;
 using TMPro;
-using UI.extra;
 using UnityEngine;
 using UnityEngine.UI;
 
