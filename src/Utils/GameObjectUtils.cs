@@ -2,12 +2,12 @@ using UnityEngine;
 
 namespace BRIBEVEL.Kart.Utils
 {
-    public class GameObjectUtils
+    public static class GameObjectUtils
     {
         /// <summary>
         /// Null objects are ignored; children are visited depth-first.
         /// </summary>
-        public static void SetLayerRecursively(GameObject obj, int newLayer)
+        public static void SetLayerRecursively(this GameObject obj, int newLayer)
         {
             if (null == obj)
             {

@@ -33,7 +33,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
         private void ChangedWaypoint(Waypoint wp)
         {
-            if (gameplayKart.CurrentItem != ItemID.None && AssetsConfig != null)
+            if (gameplayKart.CurrentItem != ItemId.None && AssetsConfig != null)
             {
                 ItemData itemData = AssetsConfig.Items.GetById(gameplayKart.CurrentItem);
 

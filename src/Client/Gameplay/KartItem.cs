@@ -102,7 +102,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 effect.OrbitSpeed = 0f;
                 effect.RotateSpeed = 133f;
                 var actualLayerMask = Visuals?.GetLayerMask() ?? LayerMask.NameToLayer("Default");
-                effect.SetLayerMask(actualLayerMask);
+                ((IMultiverseLayerChangeable)effect).SetLayerMask(actualLayerMask);
 
                 if (item.SummonCount > 1 && item.Category != ItemCategory.Consumable)
                 {
@@ -289,7 +289,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 var coin = coinObj.GetComponent<Coin>();
                 coin.Reset();
                 var actualLayerMask = Visuals?.GetLayerMask() ?? LayerMask.NameToLayer("Default");
-                coin.SetLayerMask(actualLayerMask);
+                ((IMultiverseLayerChangeable)coin).SetLayerMask(actualLayerMask);
                 coinObj.transform.SetParent(Visuals.Pivot, false);
                 coinObj.transform.localPosition = new Vector3(0f, 2f, -5f);
                 // Dropped coins are placed 5 back and 2 up, fanned evenly around the pivot, then

@@ -60,7 +60,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
 
     private void GetCups() {
       clientFactory.CupClient.GetCups(
-        delegate(Google.Protobuf.Collections.RepeatedField<Cup> res) {
+        delegate(Google.Protobuf.Collections.RepeatedField<Protos.Cup> res) {
           cacheCollection.CupCache.UpdateRecord(res);
           // CupHistory stands for the full cup list.
           NotifyFinish(AsyncRequest.CupHistory);
@@ -80,7 +80,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
 
     private void GetCurrentStoryCup() {
       clientFactory.CupClient.GetCurrentCups(
-        delegate(Google.Protobuf.Collections.RepeatedField<Cup> res) {
+        delegate(Google.Protobuf.Collections.RepeatedField<Protos.Cup> res) {
           foreach (var cup in res) {
             cacheCollection.CupCache.UpdateCup(cup);
             // Every current cup is updated and entered before the single completion mark is set.

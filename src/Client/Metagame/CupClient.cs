@@ -69,7 +69,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
         }
         #endregion
         #region Some Cups Calls
-        public void GetCurrentCups(Action<RepeatedField<Cup>> success = null, Action failure = null) {
+        public void GetCurrentCups(Action<RepeatedField<Protos.Cup>> success = null, Action failure = null) {
             queue.Request<CupsResponse>("metagame.cupHandler.currentCups", null, (res) => {
                 // handle result
                 success?.Invoke(res.Cups);
@@ -77,7 +77,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
                 failure?.Invoke();
             });
         }
-        public void GetCups(Action<RepeatedField<Cup>> success = null, Action failure = null) {
+        public void GetCups(Action<RepeatedField<Protos.Cup>> success = null, Action failure = null) {
             queue.Request<CupsResponse>("metagame.cupHandler.cups", null, (res) => {
                 // handle result
                 success?.Invoke(res.Cups);
@@ -99,7 +99,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
         /// Leaving takes effect in the local cache at once, then the server response overwrites the
         /// cup with its real state.
         /// </summary>
-        public void ExitCup(string cupId, Action<Cup> success = null, Action failure = null) {
+        public void ExitCup(string cupId, Action<Protos.Cup> success = null, Action failure = null) {
             var props = new LeaveCupArgs() { CupId = cupId };
 
             queue.Request<LeaveCupResponse>("metagame.cupHandler.leaveCup", props, (res) => {

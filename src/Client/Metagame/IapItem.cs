@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using BRIBEVEL.Modules;
+using BRIBEVEL.Modules.Iap;
 
 namespace BRIBEVEL.Kart.Client.Metagame
 {

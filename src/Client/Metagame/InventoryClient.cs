@@ -121,7 +121,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
         reward.GiveKartsTo(kartCache);
       }
       // Must be reached to release the lock; an exception in the loop would leave it held.
-      inventoryCache.UnlockCacheUpdated();
+      inventoryCache.UnlockCacheUpdated(true);
 
       Protos.SellItemsArgs args = new Protos.SellItemsArgs()
       {

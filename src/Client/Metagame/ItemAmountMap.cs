@@ -33,7 +33,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
             return this[key];
         }
 
-        public void Increase(string key, int amount, int defaultValue = 0)
+        public void Increase(string key, int amount = 1, int defaultValue = 0)
         {
             if (ContainsKey(key) == false)
             {
@@ -127,6 +127,14 @@ namespace BRIBEVEL.Kart.Client.Metagame
         public static ItemAmountMap ToItemAmountMap(this Dictionary<string, int> dict)
         {
             return new ItemAmountMap(dict);
+        }
+
+        /// <summary>
+        /// Config JSON such as { "hard": 10 }; each value is converted to an int.
+        /// </summary>
+        public static ItemAmountMap ToItemAmountMap(this SimpleJson.JsonObject json)
+        {
+            return json.ToDictionary(i => i.Key, i => System.Convert.ToInt32(i.Value)).ToItemAmountMap();
         }
     }
 }

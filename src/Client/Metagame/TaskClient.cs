@@ -42,8 +42,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
 
         public void UnsubscribeToTasks()
         {
-            // The unsubscribe route is not the route passed to Subscribe above.
-            client.Unsubscribe("metagame.taskHandler.taskSubscriber");
+            client.Unsubscribe("metagame.task.scoreUpdate");
         }
     }
 }

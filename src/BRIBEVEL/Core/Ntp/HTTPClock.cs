@@ -17,7 +17,7 @@ namespace BRIBEVEL.Core.Ntp
 
             string serverUrl = "https://clock.game-services.example/";
             UnityWebRequest www = UnityWebRequest.Get(serverUrl);
-            yield return www;
+            yield return www.SendWebRequest();
 
             if (!www.isHttpError && !www.isNetworkError)
             {

@@ -7,7 +7,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
     public class GhostDebugController : MonoBehaviour
     {
         [SerializeField] private TextAsset jsonAsset;
-        [SerializeField, HideInInspector] private KartGhostSave ghostSave = null;
+        [SerializeField, HideInInspector] private KartGhostSave ghostSave;
         [SerializeField] private GameObject ghostPlaceHolder;
 
 

@@ -25,9 +25,9 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
             this.tooltipViewPrefab = tooltipViewPrefab;
         }
 
-        public LoadingViewController CreateLoadingViewController()
+        public LoadingViewController CreateLoadingViewController(SceneWireframe wireframe)
         {
-            return new LoadingViewController(loadingViewPrefab);
+            return new LoadingViewController(loadingViewPrefab, wireframe);
         }
 
         public GenericPopupViewController CreateGenericPopupViewController()

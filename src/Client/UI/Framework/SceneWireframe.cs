@@ -505,7 +505,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
         /// Progress is recorded only while the overlay is visible. The map is cleared when the
         /// overlay is dismissed.
         /// </summary>
-        public void AddLoadProgress([NotNull] Loader.ILoadProgress loadProgress)
+        public void AddLoadProgress([NotNull] BRIBEVEL.Kart.App.Loader.ILoadProgress loadProgress)
         {
             if (loadingViewController == null)
                 return;
@@ -560,7 +560,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
         {
             if (loadingViewController != null)
                 return;
-            loadingViewController = basicViewControllerFactory.CreateLoadingViewController();
+            loadingViewController = basicViewControllerFactory.CreateLoadingViewController(this);
             loadingViewController.Present();
         }
 

@@ -91,8 +91,8 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
         private void OnCurrencyViewClicked(string currencyType)
         {
             var storeTab = currencyType == "hard"
-                ? StoreViewController.StoreTab.Gems
-                : StoreViewController.StoreTab.Coins;
+                ? StoreViewController.StoreTab.Iap
+                : StoreViewController.StoreTab.Gold;
             
             wireframe.PresentStore(storeTab);
         }

@@ -195,7 +195,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
       return offerCellView;
     }
 
-    public OfferCellView CreateOfferHardCellView (Transform cellParent, Offer offer)
+    public OfferCellView CreateOfferHardCellView (Transform cellParent, Protos.Offer offer)
     {
       var offerCellView = GameObject.Instantiate (bundleViewPrefabs.LoadAsset ("OfferCellView") as GameObject, cellParent, false).GetComponent<OfferCellView> ();
       // Any hard-currency price other than 25 is shown as a custom amount with its currency icon.

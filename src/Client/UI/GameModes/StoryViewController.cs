@@ -37,8 +37,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
         private string selectedCupId;
         
         private List<Series> seriesList;
-        private List<Cup> simpleCupsOfSeries;
-        private List<Cup> specialCupsOfSeries;
+        private List<Metagame.Cup> simpleCupsOfSeries;
+        private List<Metagame.Cup> specialCupsOfSeries;
         private int nextSeriesIndex;
         private int currentSeriesIndex;
         private int nextSimpleCupIndex;
@@ -182,7 +182,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
         /// Shows a cup using only its first track, with regular rewards. The flawless rewards grid
         /// is always hidden here.
         /// </summary>
-        private void SelectCup(Cup cup, int index, int total, int mostAchieved)
+        private void SelectCup(Metagame.Cup cup, int index, int total, int mostAchieved)
         {
             selectedCupId = cup.Id;
             // The CC shown is the equipped kart's, unlike AutoSelectPin, which uses the best team
@@ -427,7 +427,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
                             // TryStartRace.
                             currentCupViewController.View.gameObject.SetActive(false);
                             currentCupViewController.Setup();
-                            currentCupViewController.TryStartRace();
+                            currentCupViewController.TryStartRace(false);
                             currentCupViewController.DestroyView();
                         }
                         else

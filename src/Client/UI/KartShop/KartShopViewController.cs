@@ -211,7 +211,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
         private CellView CreateKartSelectionCellView(CellContext ctx)
         {
             var kart = kartCache.KartFactory.Create(ctx.ItemId);
-            var cell = vFactory.CreateKartSelectionCellView(View.GridContent, kart, false, false);
+            var cell = vFactory.CreateKartSelectionCellView(View.GridContent, kart, false, false, false);
             cell.SetupInput(ctx.Index, (cv) => SetCurrIdx(cv.Index));
             // Rects are only appended and never cleared, so rebuilding the cells would leave stale
             // entries ahead of the new ones.
@@ -307,7 +307,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
             var percentages = View.KartInfoView.EvaluateAttributePercentages(kart.Quality.Tier,
                 finalAttributes, upgradeConfig, assetsConfig);
 
-            View.KartInfoView.SetupAttributes(kart.Quality.Tier, percentages);
+            View.KartInfoView.SetupAttributes(kart.Quality.Tier, percentages, null);
         }
     }
 }

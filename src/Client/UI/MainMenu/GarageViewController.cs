@@ -82,7 +82,7 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
 
         public void SetFeaturedKart(Metagame.Kart metagameKart) {
             // The view is named after the kart id so later lookups by name can find it.
-            var view = vFactory.CreateKartView(metagameKart.AssetData, withWheels: true);
+            var view = vFactory.CreateKartView(metagameKart.AssetData, withPilot: true);
             view.name = metagameKart.Id;
             View.SetFeaturedKart(view);
         }

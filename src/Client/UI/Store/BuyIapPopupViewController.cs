@@ -62,7 +62,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 		{
 			string itemId = iapList[index].Id;
 			wireframe.PresentRequesting();
-			Modules.Iap.Buy(itemId, "IapStoreViewController");
+			Modules.Iap.Iap.Buy(itemId, "IapStoreViewController");
 		}
 
 		#region Iaps
@@ -83,7 +83,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 		void IIapDelegate.PurchaseEvent(Modules.Iap.Transaction obj)
 		{
 			wireframe.DismissRequesting();
-			if (obj.Error == Modules.Iap.IapError.NONE)
+			if (obj.Error == Modules.Iap.ErrorCode.PURCHASE_SUCCESS)
 			{
 				iapCache.GetIap(obj.ProductSku).Rewards?.GiveItemsTo(inventoryCache);
 				iapCache.GetIap(obj.ProductSku).Rewards?.GiveCurrenciesTo(playerCache);

@@ -23,7 +23,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 
         private IapItem[] iapList;
 
-        private Offer currentOffer;
+        private Protos.Offer currentOffer;
 
         public OfferPopupViewController(GameObject viewPrefab, SceneWireframe wireframe, ViewControllerFactory vcFactory, AssetsConfig assetsConfig
         , PlayerCache playerCache, IapCache iapCache, InventoryCache inventoryCache, StoreClient storeClient) : base(viewPrefab)
@@ -37,7 +37,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
             this.wireframe = wireframe;
         }
 
-        public void Setup(Offer offer)
+        public void Setup(Protos.Offer offer)
         {
             currentOffer = offer;
             if (offer.Price.Currencies_.ContainsKey("hard"))

@@ -23,8 +23,8 @@ namespace BRIBEVEL.Kart.Client.UI.Store
         private readonly InventoryCache inventoryCache;
         private CellCollectionController cellController;
 
-        private Offer purchasedOffer;
-        private Offer clickedOffer;
+        private Protos.Offer purchasedOffer;
+        private Protos.Offer clickedOffer;
 
         public OfferStoreViewController(GameObject viewPrefab, SceneWireframe wireframe, Transform parent, ViewFactory vFactory
         , ViewControllerFactory vcFactory, PlayerCache playerCache, StoreCache storeCache, IapCache iapCache, InventoryCache inventoryCache,

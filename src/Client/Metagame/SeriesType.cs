@@ -1,0 +1,9 @@
+namespace BRIBEVEL.Kart.Client.Metagame
+{
+    public enum SeriesType
+    {
+        Tutorial,
+        Event,
+        Story
+    }
+}

@@ -1,0 +1,55 @@
+// How Resources and AssetBundle find shipped assets under the asset folder (KART_ASSETS_DIR); the rest are blank placeholders.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    internal static class AssetFiles
+    {
+        static readonly Dictionary<(string, string, Type), Object> loaded = new Dictionary<(string, string, Type), Object>();
+
+        // <asset folder>/<folder>/<path>.<ext>, or the file named exactly so.
+        internal static string Find(string folder, string path)
+        {
+            string full = Path.Combine(KartSettings.AssetsDir, folder, path);
+            if (File.Exists(full)) return full;
+            string dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            return Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
+        }
+
+        // A shipped file is a TextAsset, or for a data asset type its JSON read with JsonUtility's rules.
+        // Not shipped: a prefab is a blank placeholder (with the component asked for), another asset a blank
+        // one, a text none. The same object is given for the same path and type.
+        internal static Object Load(string folder, string path, Type type)
+        {
+            var key = (folder, path, type);
+            if (loaded.TryGetValue(key, out Object cached) && cached) return cached;
+            string file = Find(folder, path);
+            string name = Path.GetFileNameWithoutExtension(path);
+            bool prefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            Object asset;
+            if (prefab || (type == typeof(Object) && file == null))
+            {
+                GameObject go = Placeholder.Create(name);
+                asset = prefab && type != typeof(GameObject) ? go.Lookup(type, 0, false) : go;
+            }
+            else if (file != null && (type == typeof(Object) || type == typeof(TextAsset)))
+                asset = new TextAsset(File.ReadAllBytes(file));
+            else if (type == typeof(TextAsset) || type.IsAbstract)
+                return null;
+            else if (file != null && file.EndsWith(".json"))
+                asset = Placeholder.Asset(type, a =>
+                {
+                    JsonUtility.FromJsonOverwrite(File.ReadAllText(file), a);
+                    Placeholder.Fill(a, 0);
+                });
+            else
+                asset = Placeholder.Asset(type, a => Placeholder.Fill(a, 0));
+            if (asset != null) asset.name = name;
+            return loaded[key] = asset;
+        }
+    }
+}

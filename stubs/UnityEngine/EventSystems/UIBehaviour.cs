@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour (Unity 2018/2019): the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+
+        protected virtual void OnEnable() { }
+
+        protected virtual void OnDisable() { }
+
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+}

@@ -1,0 +1,111 @@
+// The blank placeholders that stand for prefabs, children and art that aren't written (DESIGN.md), and Unity's rule of which fields are serialized.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public static class Placeholder
+    {
+        // How deep placeholder children are made for the references of placeholder components.
+        const int MaxDepth = 3;
+
+        // A blank prefab standing for one that isn't shipped: GetComponent<T> on it (or on its clones) adds a T.
+        public static GameObject Create(string name) { return Create(name, null, 0); }
+
+        // Under a scene object the placeholder is a scene child; otherwise it is a prefab asset, in no scene.
+        static GameObject Create(string name, Transform parent, int depth)
+        {
+            var go = new GameObject(name) { placeholder = true, placeholderDepth = depth, prefab = parent == null || parent.gameObject.prefab };
+            if (go.prefab) go.sceneHandle = 0;
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // A new instance by the class's parameterless constructor of any access, or with none run if it has none.
+        internal static object New(Type type)
+        {
+            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
+        }
+
+        // A blank asset (Sprite, Material, AudioClip, Texture2D, a ScriptableObject...), known to the Find calls;
+        // init fills it; then a ScriptableObject gets Awake and OnEnable.
+        internal static Object Asset(Type type, Action<Object> init = null)
+        {
+            var o = (Object)New(type);
+            o.name = "";
+            init?.Invoke(o);
+            EngineLoop.assets.Add(o);
+            Messages.Call(o, "Awake");
+            Messages.Call(o, "OnEnable");
+            return o;
+        }
+
+        // Fills the empty serialized fields of a component (or an asset or serializable object) with blank values.
+        internal static void Fill(object target, int depth)
+        {
+            Transform owner = (target as Component)?.transform;
+            foreach (FieldInfo f in Serialized.Fields(target.GetType(), false))
+                if (f.GetValue(target) == null) f.SetValue(target, Blank(f.FieldType, owner, f.Name, depth + 1));
+        }
+
+        // GameObject or component: a placeholder child (to MaxDepth); asset: a blank one; array or list: empty;
+        // string: empty; serializable class: a new one, filled.
+        static object Blank(Type type, Transform owner, string name, int depth)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return New(type);
+            if (type.IsAbstract || type.IsInterface) return null;
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                if (depth > MaxDepth) return null;
+                GameObject child = Create(name, owner, depth);
+                return type == typeof(GameObject) ? child : child.Add(type, true);
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                return Asset(type, a => { if (a is ScriptableObject && depth <= MaxDepth) Fill(a, depth); });
+            }
+            if (!Serialized.IsSerializable(type) || type.IsValueType || depth > MaxDepth) return null;
+            object value = New(type);
+            Fill(value, depth);
+            return value;
+        }
+    }
+
+    // Unity's serialization rule: public or [SerializeField] instance fields, not [NonSerialized] or readonly, of
+    // a serializable type. The engine's own classes hold their state in fields of any access.
+    internal static class Serialized
+    {
+        static readonly Assembly engine = typeof(Object).Assembly;
+        static readonly HashSet<Type> core = new HashSet<Type>
+        {
+            typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject),
+            typeof(GameObject), typeof(Transform), typeof(RectTransform), typeof(object), typeof(ValueType)
+        };
+
+        internal static IEnumerable<FieldInfo> Fields(Type type, bool engineState)
+        {
+            for (Type t = type; t != null && !core.Contains(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !IsSerializable(f.FieldType)) continue;
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField)) || (engineState && t.Assembly == engine)) yield return f;
+                }
+        }
+
+        internal static bool IsSerializable(Type type)
+        {
+            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
+            if (type.IsArray) return type.GetArrayRank() == 1 && IsSerializable(type.GetElementType());
+            if (type.IsGenericType) return type.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(type.GetGenericArguments()[0]);
+            if (type.IsInterface || type.IsPointer || type == typeof(IntPtr) || typeof(Delegate).IsAssignableFrom(type)) return false;
+            return type.Assembly == engine || (type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.PlayerPrefs: a key-value store kept in <data folder>/playerprefs.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, JsonElement> values;
+
+        static string FilePath => Path.Combine(KartSettings.DataDir, "playerprefs.json");
+
+        // Read once from the file; every change is written back at once, as the device keeps it.
+        static Dictionary<string, JsonElement> Values
+        {
+            get
+            {
+                if (values == null)
+                    values = File.Exists(FilePath)
+                        ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath))
+                        : new Dictionary<string, JsonElement>();
+                return values;
+            }
+        }
+
+        static void Set(string key, object value)
+        {
+            Values[key] = JsonSerializer.SerializeToElement(value);
+            Save();
+        }
+
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static void SetString(string key, string value) { Set(key, value); }
+
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue)
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
+        }
+
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue)
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
+        }
+
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue)
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
+        }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+
+        public static void DeleteKey(string key)
+        {
+            if (Values.Remove(key)) Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(KartSettings.DataDir);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+        }
+    }
+}

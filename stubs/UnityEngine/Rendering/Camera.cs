@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.Camera (Unity 2018/2019): nothing is drawn; it holds its field of view, and main is the enabled camera tagged MainCamera.
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float fieldOfView { get; set; } = 60f;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (var camera in FindObjectsOfType<Camera>())
+                {
+                    if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera")) return camera;
+                }
+                return null;
+            }
+        }
+    }
+}
