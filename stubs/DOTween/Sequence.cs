@@ -50,7 +50,7 @@ namespace DG.Tweening
                 {
                     if (item.fired) continue;
                     item.fired = true;
-                    if (withCallbacks) item.callback();
+                    if (withCallbacks) Fire(item.callback);
                 }
                 else if (item.tween.active && !item.tween.isComplete)
                 {

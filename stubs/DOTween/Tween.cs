@@ -49,7 +49,7 @@ namespace DG.Tweening
             {
                 startupDone = true;
                 Startup();
-                if (onPlay != null) onPlay();
+                Fire(onPlay);
             }
             position = to;
             bool done = loops >= 0 && position >= duration * loops;
@@ -64,7 +64,20 @@ namespace DG.Tweening
             if (done && !isComplete)
             {
                 isComplete = true;
-                if (onComplete != null) onComplete();
+                Fire(onComplete);
+            }
+        }
+
+        // As in DOTween's safe mode, an error in a callback is logged and the tweens go on.
+        internal static void Fire(TweenCallback callback)
+        {
+            try
+            {
+                callback?.Invoke();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogWarning("An error inside a tween callback was taken care of: " + e);
             }
         }
 

@@ -14,6 +14,8 @@ namespace DG.Tweening
 
         internal override void Apply(float loopPosition, bool withCallbacks)
         {
+            // A target destroyed while its tween runs in a sequence is left alone.
+            if (target is UnityEngine.Object o && !o) return;
             setValue(EaseManager.Evaluate(easeType, duration > 0 ? loopPosition / duration : 1f));
         }
     }

@@ -99,7 +99,7 @@ namespace GameServer {
                         Send(writer, Answer(request["id"].DeepClone(), route).ToJsonString());
                     }
                 }
-                catch (IOException) { }
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException) { }
                 finally {
                     lock (sessions) { sessions.Remove(writer); }
                 }

@@ -1,4 +1,4 @@
-// Stands in for Pitaya's MainQueueDispatcher: runs the client's callbacks on the main thread, from the player loop.
+// Part of the Pitaya stand-in (as Pitaya's main-queue dispatcher): runs the client's callbacks on the main thread, from the player loop.
 using System;
 using System.Collections.Concurrent;
 using UnityEngine;
@@ -13,8 +13,11 @@ namespace Pitaya {
 
         public static void Post(Action action) => queue.Enqueue(action);
 
+        /// <summary>
+        /// Runs what was queued before this frame's turn; what those callbacks queue waits a frame.
+        /// </summary>
         private static void Drain() {
-            while (queue.TryDequeue(out var action)) { action(); }
+            for (var count = queue.Count; count > 0 && queue.TryDequeue(out var action); count--) { action(); }
         }
     }
 }

@@ -29,6 +29,7 @@ namespace UnityEngine
             if (loaded.TryGetValue(key, out Object cached) && cached) return cached;
             string file = Find(folder, path);
             string name = Path.GetFileNameWithoutExtension(path);
+            if (type == typeof(Object) && file != null && file.EndsWith(".json")) type = ScriptType(file) ?? type;
             bool prefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
             Object asset;
             if (prefab || (type == typeof(Object) && file == null))
@@ -50,6 +51,19 @@ namespace UnityEngine
                 asset = Placeholder.Asset(type, a => Placeholder.Fill(a, 0));
             if (asset != null) asset.name = name;
             return loaded[key] = asset;
+        }
+
+        // A data asset file names its class in "m_Script", as a Unity .asset file does, so an untyped load knows it.
+        static Type ScriptType(string file)
+        {
+            using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                if (doc.RootElement.ValueKind != System.Text.Json.JsonValueKind.Object ||
+                    !doc.RootElement.TryGetProperty("m_Script", out var script)) return null;
+                string typeName = script.GetString();
+                return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                    .FirstOrDefault(t => typeof(ScriptableObject).IsAssignableFrom(t) && (t.FullName == typeName || t.Name == typeName));
+            }
         }
     }
 }

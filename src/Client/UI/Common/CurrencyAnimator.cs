@@ -54,7 +54,7 @@ namespace BRIBEVEL.Kart.Client.UI.Common
         /// <summary>
         /// Positions are world space, because sprites are placed through transform.position.
         /// </summary>
-        public void Setup(int amount, Vector2 origin, Vector2 destination, Action<int, Vector2> callback)
+        public void Setup(int amount, Vector2 origin, Vector2 destination, Action<int, Vector2> callback = null)
         {
             this.amount = amount;
             this.origin = new Vector3(origin.x, origin.y, 0f);
