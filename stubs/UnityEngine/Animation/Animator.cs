@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator (Unity 2018/2019): no animation; it holds the parameters the game sets, keyed by their hash.
+// Stand-in for UnityEngine.Animator and HumanBodyBones (Unity 2018/2019): no animation; it holds the parameters the game sets, keyed by their hash.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,6 +11,8 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { parameters[id] = true; }
+        // No humanoid avatar is loaded, so no bone is found, as for a generic rig.
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return null; }
 
         // Unity's parameter hash: the CRC-32 of the name.
         public static int StringToHash(string name)
@@ -24,4 +26,6 @@ namespace UnityEngine
             return (int)~crc;
         }
     }
+
+    public enum HumanBodyBones { Head = 10 }
 }

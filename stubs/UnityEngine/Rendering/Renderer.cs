@@ -4,6 +4,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
+        public Material material { get; set; }
     }
 
     public class MeshRenderer : Renderer

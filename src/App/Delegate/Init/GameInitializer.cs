@@ -110,7 +110,14 @@ namespace BRIBEVEL.Kart.Client.App.Delegate.Init
             Debug.Log("GameInitializer: client connected; " + (player.HasServerAccount()
                 ? "authenticating player " + player.PublicId : "creating a player"));
             if (loaded)
-                loaderClient.Reload(cacheCollection.NotifyAll, (code, error) => PresentConnectionError("reload failed: " + code + " " + error));
+                loaderClient.Reload(() =>
+                {
+                    Debug.Log("GameInitializer: player reloaded");
+                    cacheCollection.NotifyAll();
+                    // Loads lost before the main menu came up are made again; it waits for them.
+                    if (wireframe.IsStarting())
+                        clientFactory.AsyncRequester.Start();
+                }, (code, error) => PresentConnectionError("reload failed: " + code + " " + error));
             else
                 loaderClient.Load(OnLoaded, (code, error) => PresentConnectionError("load failed: " + code + " " + error));
         }
@@ -125,17 +132,14 @@ namespace BRIBEVEL.Kart.Client.App.Delegate.Init
 
             gameplayAssetsFactory.Inject(configCollection);
             clientFactory.AsyncRequester.Start();
-            LogAsyncRequests();
-
-            wireframe.PresentPageViewController(() =>
-            {
-                wireframe.PresentMainMenu(presented => Debug.Log("GameInitializer: main menu presented over the garage: " + presented));
-                wireframe.DismissLoading(SceneWireframe.KeyStarting);
-                wireframe.DismissLoading(SceneWireframe.KeyMetagame);
-            });
+            PresentMainMenu();
         }
 
-        private async void LogAsyncRequests()
+        /// <summary>
+        /// The main menu's panels read the karts, cups, offers and tasks as soon as it is
+        /// presented, so it waits for the AsyncRequester's loads.
+        /// </summary>
+        private async void PresentMainMenu()
         {
             var requester = clientFactory.AsyncRequester;
             await Task.WhenAll(requester.WaitFor(AsyncRequester.AsyncRequest.CupHistory),
@@ -145,7 +149,15 @@ namespace BRIBEVEL.Kart.Client.App.Delegate.Init
                 requester.WaitFor(AsyncRequester.AsyncRequest.Gacha),
                 requester.WaitFor(AsyncRequester.AsyncRequest.Offers),
                 requester.WaitFor(AsyncRequester.AsyncRequest.Tasks));
-            Debug.Log("GameInitializer: AsyncRequester loads done: " + cacheCollection.KartCache.Karts.Count + " karts");
+            Debug.Log("GameInitializer: AsyncRequester loads done: " + cacheCollection.KartCache.Karts.Count + " karts, "
+                + cacheCollection.StoreCache.AmountAvailableOffers + " offers");
+
+            wireframe.PresentPageViewController(() =>
+            {
+                wireframe.PresentMainMenu(presented => Debug.Log("GameInitializer: main menu presented over the garage: " + presented));
+                wireframe.DismissLoading(SceneWireframe.KeyStarting);
+                wireframe.DismissLoading(SceneWireframe.KeyMetagame);
+            });
         }
 
         /// <summary>

@@ -1,0 +1,10 @@
+namespace BRIBEVEL.Kart.Client.Gameplay
+{
+    public enum RaceState
+    {
+        Waiting,
+        Countdown,
+        Started,
+        Finished
+    }
+}
