@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -35,6 +36,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
         internal static Phase phase;
         internal static int fixedSteps;
+        static readonly LoopContext context = new LoopContext();
 
         // Raised on each fixed step after the FixedUpdate messages: the physics stand-in moves bodies and raises its messages here.
         internal static event Action FixedStep;
@@ -45,6 +47,7 @@ namespace UnityEngine
         // as the engine does at start; the host calls it once before it builds the boot objects.
         public static void Boot()
         {
+            context.Install();
             var methods = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -55,9 +58,12 @@ namespace UnityEngine
         }
 
         // One frame: time advances by deltaTime (scaled by Time.timeScale), then async operations, Start,
-        // FixedUpdate at the fixed step, Update, Invoke and coroutines, LateUpdate, destruction, end of frame.
+        // FixedUpdate at the fixed step, Update, Invoke and coroutines, the posted await continuations,
+        // LateUpdate, destruction, end of frame. The loop's synchronization context is installed on the
+        // thread that steps it.
         public static void Step(float deltaTime)
         {
+            if (SynchronizationContext.Current != context) context.Install();
             Time.Advance(deltaTime);
             foreach (Operation o in operations.ToArray())
                 if (o.frame < Time.frameCount && o.ready())
@@ -88,6 +94,7 @@ namespace UnityEngine
                 Messages.Call(i.owner, i.method);
             }
             Resume(Phase.Update);
+            context.Run();
             Each("LateUpdate");
             DestroyDoomed();
             phase = Phase.EndOfFrame;
@@ -244,6 +251,57 @@ namespace UnityEngine
                     assets.Remove(obj);
                     obj.destroyed = true;
                     break;
+            }
+        }
+
+        // Unity's synchronization context: what is posted from any thread (await continuations) runs on the loop's
+        // thread in the next frame's update phase; Send runs at once on the loop's thread, and waits for it from others.
+        sealed class LoopContext : SynchronizationContext
+        {
+            readonly List<(SendOrPostCallback callback, object state)> posted = new List<(SendOrPostCallback, object)>();
+            Thread thread;
+
+            internal void Install()
+            {
+                thread = Thread.CurrentThread;
+                SetSynchronizationContext(this);
+            }
+
+            public override SynchronizationContext CreateCopy() { return this; }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (posted) posted.Add((d, state));
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Thread.CurrentThread == thread)
+                {
+                    d(state);
+                    return;
+                }
+                using (var done = new ManualResetEventSlim())
+                {
+                    Post(s => { try { d(s); } finally { done.Set(); } }, state);
+                    done.Wait();
+                }
+            }
+
+            // The work posted before this frame's turn; an exception is logged and the rest runs.
+            internal void Run()
+            {
+                (SendOrPostCallback callback, object state)[] work;
+                lock (posted)
+                {
+                    work = posted.ToArray();
+                    posted.Clear();
+                }
+                foreach (var (callback, state) in work)
+                {
+                    try { callback(state); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
             }
         }
 

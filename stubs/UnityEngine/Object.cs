@@ -64,7 +64,8 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        // Where there is none, a blank scene loaded by name holds one (Placeholder.InScene).
+        public static T FindObjectOfType<T>() where T : Object { return (T)(FindObjectOfType(typeof(T)) ?? Placeholder.InScene(typeof(T), "Untagged")); }
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 

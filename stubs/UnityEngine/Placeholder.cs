@@ -25,6 +25,16 @@ namespace UnityEngine
             return go;
         }
 
+        // A scene loaded by name is blank too: a component the game looks up and finds nowhere (generic FindObjectOfType,
+        // Camera.main) is on a blank object of the newest such scene, as if authored there; null when none is loaded.
+        internal static Component InScene(Type type, string tag)
+        {
+            int scene = SceneManagement.SceneManager.placeholders.LastOrDefault();
+            if (scene == 0 || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
+            var go = new GameObject(type.Name) { placeholder = true, sceneHandle = scene, tag = tag };
+            return go.Add(type, true);
+        }
+
         // A new instance by the class's parameterless constructor of any access, or with none run if it has none.
         internal static object New(Type type)
         {
@@ -53,13 +63,21 @@ namespace UnityEngine
                 if (f.GetValue(target) == null) f.SetValue(target, Blank(f.FieldType, owner, f.Name, depth + 1));
         }
 
-        // GameObject or component: a placeholder child (to MaxDepth); asset: a blank one; array or list: empty;
-        // string: empty; serializable class: a new one, filled.
+        // GameObject or component: a placeholder child (to MaxDepth); asset: a blank one; array or list: one blank
+        // piece of art (the code indexes its skyboxes and sprites), else empty; string: empty; serializable class: a new one, filled.
         static object Blank(Type type, Transform owner, string name, int depth)
         {
             if (type == typeof(string)) return "";
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return New(type);
+            bool isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+            if (type.IsArray || isList)
+            {
+                Type item = isList ? type.GetGenericArguments()[0] : type.GetElementType();
+                bool art = item.Assembly == typeof(Object).Assembly && typeof(Object).IsAssignableFrom(item) && !item.IsAbstract
+                    && item != typeof(GameObject) && !typeof(Component).IsAssignableFrom(item);
+                Array pieces = Array.CreateInstance(item, art ? 1 : 0);
+                if (art) pieces.SetValue(Asset(item), 0);
+                return isList ? Activator.CreateInstance(type, pieces) : pieces;
+            }
             if (type.IsAbstract || type.IsInterface) return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Camera (Unity 2018/2019): nothing is drawn; it holds its field of view, and main is the enabled camera tagged MainCamera.
+// Stand-in for UnityEngine.Camera (Unity 2018/2019): nothing is drawn; it holds its field of view, and main is the enabled camera tagged MainCamera; with none, a blank one in a placeholder scene.
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -13,7 +13,7 @@ namespace UnityEngine
                 {
                     if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera")) return camera;
                 }
-                return null;
+                return (Camera)Placeholder.InScene(typeof(Camera), "MainCamera");
             }
         }
     }

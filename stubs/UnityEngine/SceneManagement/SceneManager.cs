@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement: scenes load and unload by name with no content, completing on a later frame.
+// Stand-in for UnityEngine.SceneManagement: scenes load and unload by name with no content (blank placeholders), completing on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,6 +34,8 @@ namespace UnityEngine.SceneManagement
         internal static readonly Dictionary<int, string> loaded = new Dictionary<int, string> { { 1, "Boot" } };
         internal static int activeHandle = 1;
         static int nextHandle = 2;
+        // Scenes loaded by name and not being unloaded, oldest first: their content isn't written (Placeholder.InScene).
+        internal static readonly List<int> placeholders = new List<int>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
@@ -59,6 +61,14 @@ namespace UnityEngine.SceneManagement
             return new Scene { handle = loaded.FirstOrDefault(p => p.Value == name).Key };
         }
 
+        // An empty scene made at run time, not loaded by name.
+        public static Scene CreateScene(string sceneName)
+        {
+            var scene = new Scene { handle = nextHandle++ };
+            loaded[scene.handle] = sceneName;
+            return scene;
+        }
+
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -78,6 +88,7 @@ namespace UnityEngine.SceneManagement
         {
             Scene scene = GetSceneByName(sceneName);
             if (!scene.isLoaded) throw new ArgumentException("Scene to unload is invalid");
+            placeholders.Remove(scene.handle);
             return new AsyncOperation().Schedule(() => true, () => Unload(scene));
         }
 
@@ -88,6 +99,7 @@ namespace UnityEngine.SceneManagement
                 foreach (int h in loaded.Keys.ToList()) Unload(new Scene { handle = h });
             var scene = new Scene { handle = nextHandle++ };
             loaded[scene.handle] = sceneName;
+            placeholders.Add(scene.handle);
             if (mode == LoadSceneMode.Single) activeHandle = scene.handle;
             sceneLoaded?.Invoke(scene, mode);
         }
@@ -96,6 +108,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (GameObject go in scene.GetRootGameObjects()) EngineLoop.DestroyNow(go);
             loaded.Remove(scene.handle);
+            placeholders.Remove(scene.handle);
             if (activeHandle == scene.handle) activeHandle = loaded.Keys.FirstOrDefault();
             sceneUnloaded?.Invoke(scene);
         }
