@@ -1,4 +1,4 @@
-// Stands in for the game server: answers Pitaya routes from JSON files over TCP, serves the configs and the clock over HTTPS.
+// Stands in for the game server: answers Pitaya routes from JSON files over TCP, serves the configs and the clock over HTTPS and takes the ghost uploads.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -17,11 +17,14 @@ namespace GameServer {
     /// <summary>
     /// One JSON envelope per line in both directions: the client sends {id, route, body}; the server
     /// answers {id, route, body} or {id, route, error: {code, msg}}, and pushes {route, body}.
+    /// Over HTTPS it also stands for the ghost storage: a PUT stores its body under its path.
     /// </summary>
     public class Server {
         private const string HashRoute = "metagame.metagameHandler.metagameHash";
         private readonly ConcurrentDictionary<string, string> answers = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, JsonObject> errors = new ConcurrentDictionary<string, JsonObject>();
+        private readonly ConcurrentDictionary<string, string> requests = new ConcurrentDictionary<string, string>();
+        private readonly ConcurrentDictionary<string, string> uploads = new ConcurrentDictionary<string, string>();
         private readonly List<StreamWriter> sessions = new List<StreamWriter>();
         private string dataDir;
         private X509Certificate2 certificate;
@@ -67,6 +70,16 @@ namespace GameServer {
         }
 
         /// <summary>
+        /// The body (protobuf JSON) of the route's last request; null before any.
+        /// </summary>
+        public string LastRequest(string route) => requests.TryGetValue(route, out var body) ? body : null;
+
+        /// <summary>
+        /// The body of the last PUT to this path (e.g. "/ghosts/ghost-1"); null before any.
+        /// </summary>
+        public string Uploaded(string path) => uploads.TryGetValue(path, out var body) ? body : null;
+
+        /// <summary>
         /// Sends a push message to every connected client.
         /// </summary>
         public void Push(string route, string json) {
@@ -96,6 +109,7 @@ namespace GameServer {
                         var request = JsonNode.Parse(line);
                         var route = (string)request["route"];
                         Console.WriteLine("GameServer: " + route + " " + request["body"]?.ToJsonString());
+                        requests[route] = request["body"]?.ToJsonString();
                         Send(writer, Answer(request["id"].DeepClone(), route).ToJsonString());
                     }
                 }
@@ -140,27 +154,48 @@ namespace GameServer {
             return hashes;
         }
 
+        private static async Task<string> ReadLine(Stream stream) {
+            var line = new List<byte>();
+            var one = new byte[1];
+            while (await stream.ReadAsync(one) == 1 && one[0] != '\n') {
+                if (one[0] != '\r') { line.Add(one[0]); }
+            }
+
+            return Encoding.ASCII.GetString(line.ToArray());
+        }
+
         /// <summary>
-        /// GET / gives the clock (epoch seconds as text), GET /&lt;hash&gt; the config file with that hash.
+        /// GET / gives the clock (epoch seconds as text), GET /&lt;hash&gt; the config file with that hash;
+        /// PUT /&lt;path&gt; stores its body (UTF-8 text).
         /// </summary>
         private async Task ServeHttps(TcpClient client) {
             using (client)
             using (var stream = new SslStream(client.GetStream())) {
                 try {
                     await stream.AuthenticateAsServerAsync(certificate, false, false);
-                    var reader = new StreamReader(stream, Encoding.ASCII);
-                    var path = (await reader.ReadLineAsync()).Split(' ')[1].TrimStart('/');
-                    while (!string.IsNullOrEmpty(await reader.ReadLineAsync())) { }
+                    var start = (await ReadLine(stream)).Split(' ');
+                    var path = start[1].TrimStart('/');
+                    var length = 0;
+                    string header;
+                    while ((header = await ReadLine(stream)) != "") {
+                        if (header.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) { length = int.Parse(header.Substring(15).Trim()); }
+                    }
 
                     byte[] body = null;
-                    if (path == "") { body = Encoding.ASCII.GetBytes(DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()); }
+                    if (start[0] == "PUT") {
+                        var data = new byte[length];
+                        await stream.ReadExactlyAsync(data);
+                        uploads[start[1]] = Encoding.UTF8.GetString(data);
+                        body = new byte[0];
+                    }
+                    else if (path == "") { body = Encoding.ASCII.GetBytes(DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()); }
                     else {
                         foreach (var entry in Hashes()) {
                             if ((string)entry.Value == path) { body = File.ReadAllBytes(Path.Combine(dataDir, "configs", entry.Key + ".json")); }
                         }
                     }
 
-                    Console.WriteLine("GameServer: GET /" + path + (body == null ? " 404" : " 200"));
+                    Console.WriteLine("GameServer: " + start[0] + " /" + path + (body == null ? " 404" : " 200"));
                     var head = body == null ? "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\n" : "HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\n";
                     await stream.WriteAsync(Encoding.ASCII.GetBytes(head + "Connection: close\r\n\r\n"));
                     if (body != null) { await stream.WriteAsync(body); }

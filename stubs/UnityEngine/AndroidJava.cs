@@ -15,7 +15,10 @@ namespace UnityEngine
     {
         // Java classes that a stand-in plays (e.g. a billing plugin): class name -> (method, args) -> result.
         // A class not here answers every call with the default of its return type.
-        internal static readonly Dictionary<string, Func<string, object[], object>> plugins = new Dictionary<string, Func<string, object[], object>>();
+        internal static readonly Dictionary<string, Func<string, object[], object>> plugins = new Dictionary<string, Func<string, object[], object>>
+        {
+            { BillingPlugin.ClassName, BillingPlugin.Answer }
+        };
 
         readonly string className;
 

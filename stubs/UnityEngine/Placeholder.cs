@@ -25,6 +25,9 @@ namespace UnityEngine
             return go;
         }
 
+        // A blank child of a placeholder reached by index; made on demand, so it counts at its parent's depth.
+        internal static GameObject Child(Transform parent) { return Create("Child", parent, parent.gameObject.placeholderDepth); }
+
         // A scene loaded by name is blank too: a component the game looks up and finds nowhere (generic FindObjectOfType,
         // Camera.main) is on a blank object of the newest such scene, as if authored there; null when none is loaded.
         internal static Component InScene(Type type, string tag)

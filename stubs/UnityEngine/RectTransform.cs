@@ -64,6 +64,11 @@ namespace UnityEngine
             t.m_GameObject.components[0] = rt;
             if (rt.m_Parent != null) rt.m_Parent.m_Children[rt.m_Parent.m_Children.IndexOf(t)] = rt;
             foreach (Transform child in rt.m_Children) child.m_Parent = rt;
+            // The hierarchy's references to the old Transform (serialized fields) now hold the RectTransform.
+            foreach (GameObject g in GameObject.Family(rt.root.gameObject, true))
+                foreach (Component c in g.components)
+                    foreach (System.Reflection.FieldInfo f in Serialized.Fields(c.GetType(), false))
+                        if (ReferenceEquals(f.GetValue(c), t)) f.SetValue(c, rt);
             t.destroyed = true;
         }
     }

@@ -132,7 +132,12 @@ namespace UnityEngine
             m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
         }
 
-        public Transform GetChild(int index) { return m_Children[index]; }
+        // On a placeholder, a child the code reaches by index is a blank one, as if authored there.
+        public Transform GetChild(int index)
+        {
+            while (gameObject.placeholder && index >= m_Children.Count) Placeholder.Child(this);
+            return m_Children[index];
+        }
 
         // A child by name, or a descendant by path ("a/b").
         public Transform Find(string n)

@@ -8,6 +8,7 @@ using BRIBEVEL.Kart.Utils.AssetBundleLibrary;
 using SimpleJson;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Track = BRIBEVEL.Kart.Client.Gameplay.Track;
 
 namespace Kart.Tests.Gameplay
 {
@@ -45,7 +46,7 @@ namespace Kart.Tests.Gameplay
         public readonly GameplayAssetsFactory AssetsFactory;
         public readonly WaypointsContainer Waypoints;
         public readonly FinishLine FinishLine;
-        public readonly List<Transform> SpawnPoints = new List<Transform>();
+        public readonly List<Transform> SpawnPoints;
 
         public RaceSetup()
         {
@@ -59,36 +60,63 @@ namespace Kart.Tests.Gameplay
             prefabs.Add(itemsBundle);
 
             var kart = Placeholder.Create("RedKart");
-            kart.tag = "Kart";
-            kart.layer = LayerMask.NameToLayer("Kart");
-            var body = kart.AddComponent<BoxCollider>();
-            body.center = new Vector3(0f, 0.2f, 0f);
-            body.size = new Vector3(1.5f, 0.8f, 2.5f);
+            AuthorKart(kart);
             prefabs.Add(kart);
 
             AssetsFactory = new GameplayAssetsFactory(new Bundle(("Items Assets Bundle", itemsBundle)), new Bundle(("RedKart", kart)));
             AssetsFactory.Inject(new ConfigCollection { AssetsConfig = AssetsConfig, UpgradeConfig = upgradeConfig });
 
+            var track = BuildTrack(2);
+            Waypoints = track.GetComponentInChildren<WaypointsContainer>();
+            FinishLine = track.GetComponentInChildren<FinishLine>();
+            SpawnPoints = track.SpawnPoints;
+        }
+
+        /// <summary>
+        /// Gives a blank kart prefab the body collider the real ones hold, tagged and layered Kart.
+        /// </summary>
+        public static void AuthorKart(GameObject prefab)
+        {
+            prefab.tag = "Kart";
+            prefab.layer = LayerMask.NameToLayer("Kart");
+            var body = prefab.AddComponent<BoxCollider>();
+            body.center = new Vector3(0f, 0.2f, 0f);
+            body.size = new Vector3(1.5f, 0.8f, 2.5f);
+        }
+
+        /// <summary>
+        /// The round track as a track scene holds it, in the active scene: ground, waypoints,
+        /// finish line and a grid of that many slots behind the line, two karts abreast.
+        /// </summary>
+        public static Track BuildTrack(int gridSlots)
+        {
+            var track = new GameObject("Track").AddComponent<Track>();
+            track.SpawnPoints = new List<Transform>();
+
             var ground = new GameObject("Ground") { layer = LayerMask.NameToLayer("Track") };
+            ground.transform.SetParent(track.transform);
             ground.AddComponent<BoxCollider>().size = new Vector3(4f * Radius, 1f, 4f * Radius);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
 
-            Waypoints = BuildWaypoints();
+            BuildWaypoints().transform.SetParent(track.transform);
 
             var finish = new GameObject("FinishLine");
+            finish.transform.SetParent(track.transform);
             finish.transform.position = new Vector3(Radius, 1f, 0f);
             var line = finish.AddComponent<BoxCollider>();
             line.isTrigger = true;
             line.size = new Vector3(3f * Width, 4f, 1f);
-            FinishLine = finish.AddComponent<FinishLine>();
+            finish.AddComponent<FinishLine>();
 
-            // The grid behind the line, two karts abreast.
-            foreach (var x in new[] { -3f, 3f })
+            for (var i = 0; i < gridSlots; i++)
             {
                 var spawn = new GameObject("Spawn").transform;
-                spawn.position = new Vector3(Radius + x, 0.5f, -6f);
-                SpawnPoints.Add(spawn);
+                spawn.SetParent(track.transform);
+                spawn.position = new Vector3(Radius + (i % 2 == 0 ? -3f : 3f), 0.5f, -6f * (1 + i / 2));
+                track.SpawnPoints.Add(spawn);
             }
+
+            return track;
         }
 
         /// <summary>
@@ -119,17 +147,25 @@ namespace Kart.Tests.Gameplay
 
             var assetsConfig = new GameObject("AssetsConfig").AddComponent<AssetsConfig>();
             JsonUtility.FromJsonOverwrite(SceneData, assetsConfig);
-            assetsConfig.Constants.SteerCurve = AnimationCurve.Constant(0f, 100f, 0.15f);
-            assetsConfig.Constants.AISteerSmoother = AnimationCurve.Constant(0f, 4f, 1f);
+            AuthorCurves(assetsConfig);
             assetsConfig.Init(library);
             return assetsConfig;
+        }
+
+        /// <summary>
+        /// The steering curves the boot scene's AssetsConfig holds beside its JSON values.
+        /// </summary>
+        public static void AuthorCurves(AssetsConfig assetsConfig)
+        {
+            assetsConfig.Constants.SteerCurve = AnimationCurve.Constant(0f, 100f, 0.15f);
+            assetsConfig.Constants.AISteerSmoother = AnimationCurve.Constant(0f, 4f, 1f);
         }
 
         /// <summary>
         /// Waypoint i sits at angle (i + 1/2) of the circle's 16 parts, counterclockwise from the
         /// finish line at angle 0, with its edges across the track and a trigger reaching well past them.
         /// </summary>
-        WaypointsContainer BuildWaypoints()
+        static WaypointsContainer BuildWaypoints()
         {
             var container = new GameObject("Waypoints");
             container.SetActive(false);

@@ -182,6 +182,8 @@ namespace BRIBEVEL.Kart.Client.App.Delegate.Init
 
         public void Destroy()
         {
+            // A request already sent may still fail after this; its error has no screen to show on.
+            queue.SetAfterErrorCallback(null);
             queue.Abort();
             metagameClient.ClearCallbacks();
             metagameClient.Disconnect();

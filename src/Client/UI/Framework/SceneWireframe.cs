@@ -535,7 +535,9 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
             popupVc.Setup("Connection Error", "Unable to connect with the server. Check your internet connection and try again.");
             popupVc.SetupSingleButton("Try again", () =>
             {
-                popupVc.Close();
+                // Closed at once: a popup for a failure that comes during a fade-out would be
+                // presented over this one and closed with it.
+                popupVc.Close(true, false);
                 presentingConnectionError = false;
                 
                 callErrorCallbacks();
@@ -614,6 +616,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
             popupVc.SetupSingleButton(btnText, () =>
             {
                 popupVc.Close();
+                presentingConnectionError = false;
                 closeAction?.Invoke();
             });
             

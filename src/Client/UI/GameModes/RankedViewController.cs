@@ -82,11 +82,15 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
                 SelectCup(firstId);
             }
 
-            // SetupView runs again after every claim, so these handlers are added once more each
-            // time it runs.
+            // SetupView runs again after every claim, so each handler is removed before it is
+            // added and stays subscribed once.
+            View.StartCupAction -= OnStartCup;
             View.StartCupAction += OnStartCup;
+            View.LeaderboardAction -= ShowLeaderboard;
             View.LeaderboardAction += ShowLeaderboard;
+            View.RewardsAction -= ShowRewards;
             View.RewardsAction += ShowRewards;
+            View.ClaimAction -= OnClaimRewards;
             View.ClaimAction += OnClaimRewards;
         }
 

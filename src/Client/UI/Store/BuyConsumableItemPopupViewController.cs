@@ -61,7 +61,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 		{
 			if (!ValidateCurrencies())
 			{
-				var buyIapPopup = vcFactory.CreateBuyIapPopupViewController(wireframe, consumableItem.Cost - playerCache.Hard, "hard");
+				var buyIapPopup = vcFactory.CreateBuyIapPopupViewController(wireframe, consumableItem.Cost * amountToBuy - playerCache.Hard, "hard");
 				buyIapPopup.PresentOver(wireframe.CurrentViewController);
 				return;
 			}
