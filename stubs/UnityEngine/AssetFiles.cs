@@ -20,8 +20,8 @@ namespace UnityEngine
             return Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
         }
 
-        // A shipped file is a TextAsset, or for a data asset type its JSON read with JsonUtility's rules.
-        // Not shipped: a prefab is a blank placeholder (with the component asked for), another asset a blank
+        // A shipped file is a TextAsset, or for a data asset type its JSON read with JsonUtility's rules, or a
+        // prefab's root component's fields (Placeholder.Shape). Not shipped: a prefab is a blank placeholder (with the component asked for), another asset a blank
         // one, a text none. The same object is given for the same path and type.
         internal static Object Load(string folder, string path, Type type)
         {
@@ -29,12 +29,15 @@ namespace UnityEngine
             if (loaded.TryGetValue(key, out Object cached) && cached) return cached;
             string file = Find(folder, path);
             string name = Path.GetFileNameWithoutExtension(path);
-            if (type == typeof(Object) && file != null && file.EndsWith(".json")) type = ScriptType(file) ?? type;
+            Type script = file != null && file.EndsWith(".json") ? ScriptType(file) : null;
+            if (type == typeof(Object) && script != null) type = typeof(Component).IsAssignableFrom(script) ? typeof(GameObject) : script;
             bool prefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
             Object asset;
             if (prefab || (type == typeof(Object) && file == null))
             {
                 GameObject go = Placeholder.Create(name);
+                if (prefab && script != null && typeof(Component).IsAssignableFrom(script))
+                    Placeholder.Shape(go.Lookup(script, 0, false), File.ReadAllText(file));
                 asset = prefab && type != typeof(GameObject) ? go.Lookup(type, 0, false) : go;
             }
             else if (file != null && (type == typeof(Object) || type == typeof(TextAsset)))
@@ -53,7 +56,8 @@ namespace UnityEngine
             return loaded[key] = asset;
         }
 
-        // A data asset file names its class in "m_Script", as a Unity .asset file does, so an untyped load knows it.
+        // A data asset file, or a prefab's in its plainest form, names its class (the prefab's root component) in
+        // "m_Script", as a Unity .asset file does, so an untyped load knows it.
         static Type ScriptType(string file)
         {
             using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)))
@@ -62,7 +66,7 @@ namespace UnityEngine
                     !doc.RootElement.TryGetProperty("m_Script", out var script)) return null;
                 string typeName = script.GetString();
                 return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                    .FirstOrDefault(t => typeof(ScriptableObject).IsAssignableFrom(t) && (t.FullName == typeName || t.Name == typeName));
+                    .FirstOrDefault(t => (typeof(ScriptableObject).IsAssignableFrom(t) || typeof(Component).IsAssignableFrom(t)) && (t.FullName == typeName || t.Name == typeName));
             }
         }
     }

@@ -45,6 +45,22 @@ namespace UnityEngine
             return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
         }
 
+        // A prefab shipped in its plainest form: its root component's fields read from the JSON with JsonUtility's
+        // rules, and an array of components given as N objects is N blank placeholder children.
+        internal static void Shape(Component root, string json)
+        {
+            JsonUtility.FromJsonOverwrite(json, root);
+            using (var doc = System.Text.Json.JsonDocument.Parse(json))
+                foreach (FieldInfo f in Serialized.Fields(root.GetType(), false))
+                {
+                    Type item = f.FieldType.GetElementType();
+                    if (item == null || !typeof(Component).IsAssignableFrom(item) || !doc.RootElement.TryGetProperty(f.Name, out var v)) continue;
+                    Array pieces = Array.CreateInstance(item, v.GetArrayLength());
+                    for (int i = 0; i < pieces.Length; i++) pieces.SetValue(Blank(item, root.transform, f.Name, root.gameObject.placeholderDepth + 1), i);
+                    f.SetValue(root, pieces);
+                }
+        }
+
         // A blank asset (Sprite, Material, AudioClip, Texture2D, a ScriptableObject...), known to the Find calls;
         // init fills it; then a ScriptableObject gets Awake and OnEnable.
         internal static Object Asset(Type type, Action<Object> init = null)

@@ -39,6 +39,25 @@ namespace Kart.Tests.Jobs
         }
 
         [Fact]
+        public void RefillShortOfHardOffersTheIapPacksInstead()
+        {
+            using var game = new StartedGame();
+            Restart(game, "metagame.playerHandler.authenticate", answer =>
+            {
+                answer["player"]["player"]["energy"] = Energy(3);
+                answer["player"]["player"]["hardCurrency"] = 5;
+            });
+
+            Only<TopBarView>().OnEnergyBarClick();
+            Top<EnergyRefillPopupViewController>(game).View.OnConfirm();
+
+            var packs = Top<BuyIapPopupViewController>(game).View.GetComponentsInChildren<IapCellView>();
+            Assert.NotEmpty(packs);
+            Assert.False(game.Caches.PlayerCache.IsEnergyAtMax);
+            Assert.Equal(5, game.Caches.PlayerCache.Hard);
+        }
+
+        [Fact]
         public void CupItemsPopupRefillsEnergyWithAnItem()
         {
             using var game = new StartedGame();
