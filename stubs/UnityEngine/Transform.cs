@@ -132,10 +132,10 @@ namespace UnityEngine
             m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
         }
 
-        // On a placeholder, a child the code reaches by index is a blank one, as if authored there.
+        // On a placeholder, a child the code reaches by index is a blank one, as if authored there (none once destroyed).
         public Transform GetChild(int index)
         {
-            while (gameObject.placeholder && index >= m_Children.Count) Placeholder.Child(this);
+            while (gameObject.placeholder && this != null && index >= m_Children.Count) Placeholder.Child(this);
             return m_Children[index];
         }
 

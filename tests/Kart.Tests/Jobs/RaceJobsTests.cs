@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using BRIBEVEL.Kart.App;
 using BRIBEVEL.Kart.Client.Gameplay;
 using BRIBEVEL.Kart.Client.Gameplay.Ghost;
 using BRIBEVEL.Kart.Client.Metagame;
@@ -12,34 +14,40 @@ using Kart.Tests.Gameplay;
 using Kart.Tests.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using Track = BRIBEVEL.Kart.Client.Gameplay.Track;
 
 namespace Kart.Tests.Jobs
 {
     // Race jobs from the main menu: a quick race, a cup race, and the ghost a cup race uploads. The track
-    // scenes and kart prefabs aren't shipped: TrackScenes gives them what their files hold (RaceSetup's
-    // round track), and the player's kart is driven by the AI once the race starts, as in the tutorial race.
+    // scenes and prefabs aren't shipped: RaceContent gives them what the race needs of them (RaceSetup's round
+    // track), and the player's kart is driven by the AI once the race starts, as in the tutorial race.
     [Collection("EngineLoop")]
     public class RaceJobsTests
     {
         const string Route = "metagame.cupHandler.";
 
+        /// <summary>
+        /// The main menu's quick race: the best kart against the server's bots for one lap of a random unlocked
+        /// track, the results to finishQuickRace and its reward to the player; a quick race uploads no ghost.
+        /// </summary>
         [Fact]
         public void QuickRaceRunsOneLapAndPaysTheServersReward()
         {
             using var game = new StartedGame();
-            using var tracks = new TrackScenes();
+            using var content = new RaceContent();
             var soft = game.Caches.PlayerCache.Soft;
 
             Object.FindObjectsOfType<MainMenuView>().Single().OnQuickRaceButton();
             var player = RunRace(game, null);
 
             Assert.Equal(1, player.Laps);
-            Assert.Contains("\"kartCC\": 50", game.Server.LastRequest(Route + "startQuickRace"));
+            Assert.Equal("{\"kartCC\":50}", game.Server.LastRequest(Route + "startQuickRace"));
             var finish = game.Server.LastRequest(Route + "finishQuickRace");
             Assert.Equal(4, finish.Split("\"playerId\"").Length - 1);
-            Assert.Contains("\"kartId\": \"kart-red\"", finish);
+            Assert.Contains("\"kartId\":\"kart-red\"", finish);
             Assert.Equal(soft + 50, game.Caches.PlayerCache.Soft);
             Assert.Null(game.Server.LastRequest(Route + "uploadGhost"));
             NextToMainMenu(game);
@@ -53,7 +61,7 @@ namespace Kart.Tests.Jobs
         public void CupRaceRunsTheCupsLapsAndAdvancesTheCup()
         {
             using var game = new StartedGame();
-            using var tracks = new TrackScenes();
+            using var content = new RaceContent();
             var startRace = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "routes", Route + "startRace.json"));
             game.Server.SetAnswer(Route + "startRace", startRace.Replace("\"uploadGhost\": true", "\"uploadGhost\": false"));
             var soft = game.Caches.PlayerCache.Soft;
@@ -62,13 +70,14 @@ namespace Kart.Tests.Jobs
             var player = RunRace(game, null);
 
             Assert.Equal(3, player.Laps);
-            Assert.Contains("\"cupId\": \"cup_summer_games\"", game.Server.LastRequest(Route + "startRace"));
+            Assert.Contains("\"cupId\":\"cup_summer_games\"", game.Server.LastRequest(Route + "startRace"));
             var finish = game.Server.LastRequest(Route + "finishRace");
             Assert.Equal(4, finish.Split("\"playerId\"").Length - 1);
-            Assert.Contains("\"kartStatus\": { \"kartId\": \"kart-red\", \"endurance\": " + player.PhysicsAttributes.Endurance + " }", finish);
+            Assert.Contains("\"kartStatus\":{\"kartId\":\"kart-red\",\"endurance\":" + player.PhysicsAttributes.Endurance + "}", finish);
             Assert.Equal(1, game.Caches.CupCache.CurrentCup.TrackIndex);
             Assert.Equal(soft + 100, game.Caches.PlayerCache.Soft);
             game.RunUntil(() => Object.FindObjectsOfType<VictoryPopupView>().Any(), 10);
+            Object.FindObjectsOfType<VictoryPopupView>().Single().OnCloseButton();
             Assert.Null(game.Server.LastRequest(Route + "uploadGhost"));
             NextToMainMenu(game);
         }
@@ -81,18 +90,19 @@ namespace Kart.Tests.Jobs
         public void CupRaceUploadsThePlayersGhostWhenTheServerAsks()
         {
             using var game = new StartedGame();
-            using var tracks = new TrackScenes();
+            using var content = new RaceContent();
 
             StartStoryCup(game);
             RunRace(game, race => race.MaxLaps = 1);
             game.RunUntil(() => game.Server.LastRequest(Route + "ghostUploaded") != null, 10);
 
-            Assert.Contains("\"trackName\": \"REDWOOD\", \"laps\": 1, \"kartCC\": 50", game.Server.LastRequest(Route + "uploadGhost"));
+            Assert.Contains("{\"trackName\":\"REDWOOD\",\"laps\":1,\"kartCC\":50,", game.Server.LastRequest(Route + "uploadGhost"));
             var ghost = JsonUtility.FromJson<KartGhostSave>(game.Server.Uploaded("/ghosts/ghost-1"));
             Assert.Equal("REDWOOD", ghost.TrackName);
             Assert.Equal("player-1", ghost.PlayerId);
-            Assert.True(ghost.Waypoints.Length > 20);
-            Assert.Equal("{ \"ghostId\": \"ghost-1\" }", game.Server.LastRequest(Route + "ghostUploaded"));
+            // Recorded from the player's grid slot (the fourth: the player is the last racer).
+            Assert.True(Vector3.Distance(Object.FindObjectsOfType<Track>().Single().SpawnPoints[3].position, ghost.Waypoints[0].Pos) < 5f);
+            Assert.Equal("{\"ghostId\":\"ghost-1\"}", game.Server.LastRequest(Route + "ghostUploaded"));
         }
 
         static void StartStoryCup(StartedGame game)
@@ -117,7 +127,7 @@ namespace Kart.Tests.Jobs
             race.RaceStarted += () =>
             {
                 player.GetComponent<PlayerInputHandler>().enabled = false;
-                player.gameObject.AddComponent<AIItemHandler>().AssetsConfig = Object.FindObjectsOfType<AssetsConfig>().Single();
+                player.gameObject.AddComponent<AIItemHandler>().AssetsConfig = BootAssetsConfig();
                 player.gameObject.AddComponent<AIInputHandler>().Controllable = player.GetComponent<KartPhysics>();
                 // The bots' blank prefabs gave StartSpawners a ghost spawner each; the real ones have none.
                 foreach (var bot in race.Karts.Where(k => k.IsAI))
@@ -125,25 +135,51 @@ namespace Kart.Tests.Jobs
                     Object.Destroy(bot.GetComponent<GhostingWaypointSpawner>());
                 }
             };
-            game.RunUntil(() => Object.FindObjectsOfType<ResultsView>().Any(), 60);
+            StepUntil(game, () => Object.FindObjectsOfType<ResultsView>().Any(), 120);
             return player;
         }
 
+        /// <summary>
+        /// Steps until done holds; fails once that many seconds have passed both in the game and in real time
+        /// (a race is many frames of work, and the server's answers come in real time).
+        /// </summary>
+        static void StepUntil(StartedGame game, Func<bool> done, float seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            for (var frame = 0; !done(); frame++)
+            {
+                Assert.True(frame * StartedGame.Frame < seconds || clock.Elapsed.TotalSeconds < seconds, "not reached in " + seconds + " s");
+                game.Step(1);
+            }
+        }
+
+        /// <summary>
+        /// The AssetsConfig on the started game's boot object.
+        /// </summary>
+        static AssetsConfig BootAssetsConfig()
+        {
+            return Object.FindObjectsOfType<AppDelegate>().Single().GetComponent<AssetsConfig>();
+        }
+
+        /// <summary>
+        /// Leaves the results for the main menu over the garage, until its deferred kart preview stands there.
+        /// </summary>
         static void NextToMainMenu(StartedGame game)
         {
             Object.FindObjectsOfType<ResultsView>().Single().OnNextButton();
             game.RunUntil(() => game.Wireframe.CurrentViewController is MainMenuViewController
-                && SceneManager.GetSceneByName("MobileGarage").isLoaded, 10);
+                && Object.FindObjectsOfType<GarageFeaturedKartSpawnPoint>().Any(point => point.transform.childCount > 0), 10);
             Assert.False(SceneManager.GetSceneByName("REDWOOD").isLoaded || SceneManager.GetSceneByName("GREEN").isLoaded);
         }
 
         /// <summary>
-        /// While alive, each track scene that loads gets the round track built in it; the kart prefabs get the
-        /// body collider the real ones hold, and the boot scene's AssetsConfig its steering curves.
+        /// While alive, each track scene that loads gets the round track built in it. The blank kart prefabs get
+        /// the body collider the real ones hold, the results page's ranking its layout group, and the boot
+        /// scene's AssetsConfig its steering curves.
         /// </summary>
-        sealed class TrackScenes : IDisposable
+        sealed class RaceContent : IDisposable
         {
-            public TrackScenes()
+            public RaceContent()
             {
                 var library = AssetBundleLibrary.GetInstance();
                 foreach (var name in new[] { "RedKart", "BlueKart", "YellowKart", "GreenKart" })
@@ -154,7 +190,9 @@ namespace Kart.Tests.Jobs
                         RaceSetup.AuthorKart(prefab);
                     }
                 }
-                RaceSetup.AuthorCurves(Object.FindObjectsOfType<AssetsConfig>().Single());
+                var results = (GameObject)library.BundleViewPrefabs.LoadAsset("ResultsView");
+                results.GetComponent<ResultsView>().transform.Find("rankingView").GetComponent<GridLayoutGroup>();
+                RaceSetup.AuthorCurves(BootAssetsConfig());
                 SceneManager.sceneLoaded += Build;
             }
 
@@ -171,9 +209,17 @@ namespace Kart.Tests.Jobs
                 SceneManager.SetActiveScene(active);
             }
 
+            /// <summary>
+            /// Unloads a track scene the test left loaded (the results page not left), so no race outlives it.
+            /// </summary>
             public void Dispose()
             {
                 SceneManager.sceneLoaded -= Build;
+                foreach (var track in new[] { "GREEN", "REDWOOD" }.Where(track => SceneManager.GetSceneByName(track).isLoaded))
+                {
+                    SceneManager.UnloadSceneAsync(track);
+                }
+                EngineLoop.Step(StartedGame.Frame);
             }
         }
     }
