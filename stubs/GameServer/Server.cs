@@ -79,16 +79,6 @@ namespace GameServer {
         /// </summary>
         public string Uploaded(string path) => uploads.TryGetValue(path, out var body) ? body : null;
 
-        /// <summary>
-        /// Sends a push message to every connected client.
-        /// </summary>
-        public void Push(string route, string json) {
-            var line = new JsonObject { ["route"] = route, ["body"] = JsonNode.Parse(json) }.ToJsonString();
-            lock (sessions) {
-                foreach (var session in sessions) { Send(session, line); }
-            }
-        }
-
         private static async Task Accept(TcpListener listener, Func<TcpClient, Task> serve) {
             while (true) {
                 TcpClient client;

@@ -36,8 +36,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { Answer(methodName, args); }
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return As<ReturnType>(Answer(methodName, args)); }
         public void CallStatic(string methodName, params object[] args) { Answer(methodName, args); }
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return As<ReturnType>(Answer(methodName, args)); }
         public FieldType GetStatic<FieldType>(string fieldName) { return As<FieldType>(Answer(fieldName, new object[0])); }

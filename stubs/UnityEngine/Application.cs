@@ -3,7 +3,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -14,7 +14,6 @@ namespace UnityEngine
             return dir;
         }
 
-        public static string persistentDataPath => Folder("persistent");
         public static string temporaryCachePath => Folder("cache");
         // Where the shipped bundles are: <asset folder>/AssetBundles (AssetBundle.LoadFromFile takes the bundle folder's name).
         public static string streamingAssetsPath => Path.Combine(KartSettings.AssetsDir, "AssetBundles");

@@ -36,8 +36,6 @@ namespace UnityEngine
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => !prefab && ActiveChain;
         internal bool ActiveChain => m_Active && !destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.ActiveChain);
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene => new SceneManagement.Scene { handle = transform.root.gameObject.sceneHandle };
 
         public string tag
         {
@@ -114,9 +112,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return Many<T>(new[] { this }).ToArray(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Many<T>(Family(this, includeInactive)).ToArray(); }
-        public T[] GetComponentsInParent<T>() { return Many<T>(Parents(this)).ToArray(); }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
         public void SendMessage(string methodName, object value)
         {
@@ -136,15 +131,6 @@ namespace UnityEngine
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineLoop.gameObjects.Where(g => g.activeInHierarchy && g.CompareTag(tag)).ToArray();
         }
     }
 }

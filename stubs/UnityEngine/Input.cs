@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    public enum KeyCode { None = 0, Space = 32, A = 97, D = 100, E = 101, Q = 113, R = 114, S = 115, F3 = 284, LeftShift = 304, Mouse0 = 323 }
+    public enum KeyCode { Space = 32, A = 97, D = 100, E = 101, Q = 113, R = 114, S = 115, F3 = 284, LeftShift = 304, Mouse0 = 323 }
 
     public struct Touch
     {
@@ -23,11 +23,7 @@ namespace UnityEngine
         // Set by a test: the touches of the coming frames, and the mouse position.
         internal static Touch[] m_Touches = new Touch[0];
         public static Touch[] touches => m_Touches;
-        public static int touchCount => m_Touches.Length;
         public static Vector3 mousePosition { get; internal set; }
-
-        // Presses or releases a key (Mouse0 for the left button) in the coming frame.
-        internal static void SetKey(KeyCode key, bool held) { keys[key] = (held, Time.frameCount + 1); }
 
         public static bool GetKey(KeyCode key) { return keys.TryGetValue(key, out var k) && k.held; }
         public static bool GetKeyDown(KeyCode key) { return keys.TryGetValue(key, out var k) && k.held && k.frame == Time.frameCount; }

@@ -53,13 +53,5 @@ namespace UnityEngine
         {
             EngineLoop.invokes.Add(new EngineLoop.Invocation { owner = this, method = methodName, at = Time.time + time, rate = repeatRate });
         }
-
-        public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == (object)this); }
-
-        public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-
-        public bool IsInvoking(string methodName) { return EngineLoop.invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -9,17 +9,12 @@ namespace UnityEngine
 
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
         public static float time => inFixedStep ? (float)m_FixedTime : (float)m_Time;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : m_DeltaTime;
-        public static float unscaledTime => (float)m_Unscaled;
         public static float unscaledDeltaTime => m_UnscaledDeltaTime;
         public static float fixedTime => (float)m_FixedTime;
-        public static float fixedUnscaledTime => (float)m_FixedTime;
-        public static float timeSinceLevelLoad => (float)m_Time;
         public static float realtimeSinceStartup => (float)m_Unscaled;
-        public static float smoothDeltaTime => m_DeltaTime;
 
         internal static void Advance(float dt)
         {

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddCall(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate call in PrepareInvoke()) ((UnityAction<T0>)call)(arg0);

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Networking.UnityWebRequest: hands on to HttpClient; host names mapped by KART_HOST_MAP.
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -53,14 +52,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData)); }
 
         public static UnityWebRequest Put(string uri, byte[] bodyData) { return new UnityWebRequest(uri, "PUT") { body = bodyData }; }
-
-        // Sent as a form: the data URL-escaped.
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var request = new UnityWebRequest(uri, "POST") { body = Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData)) };
-            request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return request;
-        }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints and RigidbodyInterpolation (Unity 2018/2019): a body moved by its velocity each fixed step, with gravity, forces and drag; no collision response.
+// Stand-in for UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints (Unity 2018/2019): a body moved by its velocity each fixed step, with gravity, forces and drag; no collision response.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -17,12 +17,9 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-        public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -31,17 +28,6 @@ namespace UnityEngine
             if (mode == ForceMode.Force || mode == ForceMode.Impulse) force /= mass;
             if (mode == ForceMode.Force || mode == ForceMode.Acceleration) acceleration += force;
             else velocity += force;
-        }
-
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
-
-        // The body turns as a unit sphere of its mass would: the torque is divided by the mass alone.
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            if (mode == ForceMode.Force || mode == ForceMode.Impulse) torque /= mass;
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) angularAcceleration += torque;
-            else angularVelocity += torque;
         }
 
         // One fixed step: pushes and gravity change the velocities, drag slows them, frozen axes stay still, then the transform moves.
@@ -70,29 +56,13 @@ namespace UnityEngine
     {
         Force = 0,
         Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 
     [System.Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
-    }
-
-    public enum RigidbodyInterpolation
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
+        FreezeRotationX = 16
     }
 }

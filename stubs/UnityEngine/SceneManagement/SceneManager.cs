@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.NameOf(handle);
         public bool isLoaded => SceneManager.loaded.ContainsKey(handle);
-        public bool IsValid() { return handle != 0; }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -21,8 +20,6 @@ namespace UnityEngine.SceneManagement
             return EngineLoop.gameObjects.Where(g => g.transform.m_Parent == null && !g.prefab && g.sceneHandle == h).ToArray();
         }
 
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs.handle == rhs.handle; }
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs.handle != rhs.handle; }
         public override bool Equals(object other) { return other is Scene s && s.handle == handle; }
         public override int GetHashCode() { return handle; }
     }
@@ -45,8 +42,6 @@ namespace UnityEngine.SceneManagement
             return handle == dontDestroyOnLoadHandle ? "DontDestroyOnLoad" : loaded.TryGetValue(handle, out string n) ? n : null;
         }
 
-        public static int sceneCount => loaded.Count;
-
         public static Scene GetActiveScene() { return new Scene { handle = activeHandle }; }
 
         public static bool SetActiveScene(Scene scene)
@@ -68,15 +63,6 @@ namespace UnityEngine.SceneManagement
             loaded[scene.handle] = sceneName;
             return scene;
         }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            LoadSceneAsync(sceneName, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {

@@ -13,12 +13,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         public string text
         {
             get { return m_Text; }

@@ -13,12 +13,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         public virtual float value
         {
             get { return m_Value; }

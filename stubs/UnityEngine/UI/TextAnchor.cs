@@ -3,6 +3,6 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        UpperLeft, MiddleLeft = 3, MiddleCenter
     }
 }

@@ -5,6 +5,5 @@ namespace BRIBEVEL.Modules.AnalyticsModule
     /// </summary>
     public interface ITopaz
     {
-        void Initialize();
     }
 }
