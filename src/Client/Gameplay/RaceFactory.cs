@@ -430,8 +430,8 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 original.Turbo *= .7f;
                 original.OffRoad *= .7f;
 
-                // The scaled values are saved as the new original; a later reset to the original
-                // (rubber banding, the end of a star) drops them, but not the endurance set below.
+                // The scaled values are saved as the new original, so later resets to the original
+                // keep the weakening.
                 gameplayKart.PhysicsAttributes.SaveOriginalAttributes(original);
                 gameplayKart.PhysicsAttributes.SetEndurancePercentage(76f);
             }
