@@ -12,6 +12,10 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
+        // Set while a shipped asset is read (AssetFiles, Placeholder.Prefab): a reference to an object given as a string,
+        // by the name or path the file uses for it.
+        [ThreadStatic] internal static Func<string, Type, Object> references;
+
         public static string ToJson(object obj) { return ToJson(obj, false); }
 
         public static string ToJson(object obj, bool prettyPrint)
@@ -74,7 +78,7 @@ namespace UnityEngine
             using (JsonDocument doc = JsonDocument.Parse(json)) Read(doc.RootElement, objectToOverwrite);
         }
 
-        static void Read(JsonElement e, object target)
+        internal static void Read(JsonElement e, object target)
         {
             if (e.ValueKind != JsonValueKind.Object) return;
             foreach (FieldInfo f in Serialized.Fields(target.GetType(), false))
@@ -82,7 +86,7 @@ namespace UnityEngine
         }
 
         // The field's new value, or its current one where the JSON holds something else.
-        static object Value(JsonElement v, Type t, object current)
+        internal static object Value(JsonElement v, Type t, object current)
         {
             JsonValueKind k = v.ValueKind;
             if (t == typeof(string)) return k == JsonValueKind.String ? v.GetString() : current;
@@ -90,7 +94,7 @@ namespace UnityEngine
             if (t.IsEnum) return k == JsonValueKind.Number ? Enum.ToObject(t, v.GetInt64()) : current;
             if (t == typeof(long) || t == typeof(ulong)) return k == JsonValueKind.Number ? Convert.ChangeType(v.GetDecimal(), t) : current;
             if (t.IsPrimitive) return k == JsonValueKind.Number ? Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture) : current;
-            if (typeof(Object).IsAssignableFrom(t)) return current;
+            if (typeof(Object).IsAssignableFrom(t)) return k == JsonValueKind.String && references != null ? references(v.GetString(), t) : current;
             if (t.IsArray || typeof(IList).IsAssignableFrom(t))
             {
                 if (k != JsonValueKind.Array) return current;

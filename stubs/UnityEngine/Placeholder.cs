@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -45,20 +46,52 @@ namespace UnityEngine
             return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        // A prefab shipped in its plainest form: its root component's fields read from the JSON with JsonUtility's
-        // rules, and an array of components given as N objects is N blank placeholder children.
-        internal static void Shape(Component root, string json)
+        // A prefab shipped in its plainest form (AssetFiles): an object holding just what its file names, so a lookup
+        // of a component it lacks finds none. The file is the root object: "m_Script" names its first component, whose
+        // fields follow; "m_Components" lists more components in that form, "m_Children" child objects (named by
+        // "m_Name") in that form; "m_Tag" and "m_Layer" (a layer's name) are the object's.
+        internal static GameObject Prefab(string name, JsonElement e, Transform parent)
         {
-            JsonUtility.FromJsonOverwrite(json, root);
-            using (var doc = System.Text.Json.JsonDocument.Parse(json))
-                foreach (FieldInfo f in Serialized.Fields(root.GetType(), false))
-                {
-                    Type item = f.FieldType.GetElementType();
-                    if (item == null || !typeof(Component).IsAssignableFrom(item) || !doc.RootElement.TryGetProperty(f.Name, out var v)) continue;
-                    Array pieces = Array.CreateInstance(item, v.GetArrayLength());
-                    for (int i = 0; i < pieces.Length; i++) pieces.SetValue(Blank(item, root.transform, f.Name, root.gameObject.placeholderDepth + 1), i);
-                    f.SetValue(root, pieces);
-                }
+            var go = new GameObject(name) { prefab = true, sceneHandle = 0 };
+            if (parent != null) go.transform.SetParent(parent, false);
+            if (e.TryGetProperty("m_Tag", out JsonElement tag)) go.tag = tag.GetString();
+            if (e.TryGetProperty("m_Layer", out JsonElement layer)) go.layer = LayerMask.NameToLayer(layer.GetString());
+            if (e.TryGetProperty("m_Children", out JsonElement children))
+                foreach (JsonElement child in children.EnumerateArray()) Prefab(child.GetProperty("m_Name").GetString(), child, go.transform);
+            var parts = new List<JsonElement> { e };
+            if (e.TryGetProperty("m_Components", out JsonElement more)) parts.AddRange(more.EnumerateArray());
+            foreach (JsonElement part in parts)
+                if (part.TryGetProperty("m_Script", out JsonElement script)) Shape(go.AddComponent(AssetFiles.Script(script.GetString())), part);
+            return go;
+        }
+
+        // A component's fields read with JsonUtility's rules, a reference given as a string being the child at that
+        // path (or its component of the field's type); an engine component's properties by name. An array of
+        // components given as N objects is N blank placeholder children, and references left empty are blank ones.
+        static void Shape(Component c, JsonElement json)
+        {
+            var outer = JsonUtility.references;
+            JsonUtility.references = (path, type) =>
+            {
+                Transform child = c.transform.Find(path);
+                return type == typeof(GameObject) ? child.gameObject : (Object)child.GetComponent(type);
+            };
+            try { JsonUtility.Read(json, c); }
+            finally { JsonUtility.references = outer; }
+            foreach (JsonProperty p in json.EnumerateObject())
+            {
+                PropertyInfo property = c.GetType().Assembly == typeof(Object).Assembly ? c.GetType().GetProperty(p.Name) : null;
+                if (property != null && property.CanWrite) property.SetValue(c, JsonUtility.Value(p.Value, property.PropertyType, property.GetValue(c)));
+            }
+            foreach (FieldInfo f in Serialized.Fields(c.GetType(), false))
+            {
+                Type item = f.FieldType.GetElementType();
+                if (item == null || !typeof(Component).IsAssignableFrom(item) || !json.TryGetProperty(f.Name, out JsonElement v)) continue;
+                Array pieces = Array.CreateInstance(item, v.GetArrayLength());
+                for (int i = 0; i < pieces.Length; i++) pieces.SetValue(Blank(item, c.transform, f.Name, c.gameObject.placeholderDepth + 1), i);
+                f.SetValue(c, pieces);
+            }
+            Fill(c, c.gameObject.placeholderDepth);
         }
 
         // A blank asset (Sprite, Material, AudioClip, Texture2D, a ScriptableObject...), known to the Find calls;
@@ -74,12 +107,13 @@ namespace UnityEngine
             return o;
         }
 
-        // Fills the empty serialized fields of a component (or an asset or serializable object) with blank values.
+        // Fills the empty serialized fields of a component (or an asset or serializable object) with blank values;
+        // a [HideInInspector] field, which no prefab sets, stays as it is.
         internal static void Fill(object target, int depth)
         {
             Transform owner = (target as Component)?.transform;
             foreach (FieldInfo f in Serialized.Fields(target.GetType(), false))
-                if (f.GetValue(target) == null) f.SetValue(target, Blank(f.FieldType, owner, f.Name, depth + 1));
+                if (f.GetValue(target) == null && !f.IsDefined(typeof(HideInInspector))) f.SetValue(target, Blank(f.FieldType, owner, f.Name, depth + 1));
         }
 
         // GameObject or component: a placeholder child (to MaxDepth); asset: a blank one; array or list: one blank

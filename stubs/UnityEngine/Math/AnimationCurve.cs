@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AnimationCurve (Unity 2018/2019): Hermite curve through keys, clamped at its ends.
+// Stand-in for UnityEngine.AnimationCurve (Unity 2018/2019): Hermite curve through keys, clamped at its ends; serialized as its keys in time order (m_Curve).
 using System;
 using System.Linq;
 
@@ -7,7 +7,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        Keyframe[] m_Keys = new Keyframe[0];
+        [SerializeField] Keyframe[] m_Curve = new Keyframe[0];
 
         public AnimationCurve() { }
 
@@ -15,8 +15,8 @@ namespace UnityEngine
 
         public Keyframe[] keys
         {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set { m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
+            get { return (Keyframe[])m_Curve.Clone(); }
+            set { m_Curve = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
         }
 
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
@@ -32,13 +32,13 @@ namespace UnityEngine
 
         public float Evaluate(float time)
         {
-            if (m_Keys.Length == 0) return 0f;
-            Keyframe first = m_Keys[0], last = m_Keys[m_Keys.Length - 1];
+            if (m_Curve.Length == 0) return 0f;
+            Keyframe first = m_Curve[0], last = m_Curve[m_Curve.Length - 1];
             if (time <= first.time) return first.value;
             if (time >= last.time) return last.value;
             int i = 1;
-            while (m_Keys[i].time < time) i++;
-            Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+            while (m_Curve[i].time < time) i++;
+            Keyframe k0 = m_Curve[i - 1], k1 = m_Curve[i];
             float dt = k1.time - k0.time;
             if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent) || dt <= 0f) return k0.value;
             float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.IO;
 using BRIBEVEL.Kart.Client.Gameplay;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Utils;
@@ -14,9 +14,9 @@ namespace Kart.Tests.Gameplay
 {
     /// <summary>
     /// A race's objects as the track scene and RaceFactory make them: a round track (ground,
-    /// waypoints with edges, finish line, grid), and karts from GameplayAssetsFactory with the
-    /// shipped kart and item data. The track and the prefabs aren't shipped: the track is built
-    /// here, and the prefabs are blank placeholders given the colliders the real ones hold.
+    /// waypoints with edges, finish line, grid, item boxes), and karts from GameplayAssetsFactory
+    /// with the shipped bundles, the boot scene's AssetsConfig and the server's upgrade config.
+    /// The track scenes aren't shipped: the track is built here.
     /// </summary>
     sealed class RaceSetup : IDisposable
     {
@@ -24,23 +24,8 @@ namespace Kart.Tests.Gameplay
         public const float Width = 14f;
         const int WaypointCount = 16;
 
-        const string UpgradeJson = """{ "tiers": [ { "ranks": [ { "gainFactor": 1000, "softCost": 0, "neededRankUpItems": {}, "xpToLevelUp": [20, 40] } ] } ] }""";
-
-        const string SceneData = """
-            {
-              "BaseConfig": { "Acceleration": 12, "Attack": 10, "Defense": 10, "Drift": 10, "Endurance": 100, "Handling": 10, "Mass": 10, "OffRoad": 10, "TopSpeed": 25, "Turbo": 10 },
-              "Constants": {
-                "AirSteer": 0.3, "DriftSwingForce": 5, "DriftSwingDuration": 0.2, "MaxDriftAngle": 45, "MinDriftAngle": 15, "SidewaysFriction": 0.9,
-                "SpringDampening": 50, "SpringForce": 350, "SuspensionDistance": 0.5, "IntervalToUseItems": 0.5, "DelayBeforeSetItem": 1,
-                "RescueDelay": 1.5, "MinDriftTime": 0.5, "InvulnerabilityTime": 2, "AITrickChance": 0.3,
-                "FrontRaycastSizeBase": 5, "FrontRaycastSizeSpeedModifier": 10, "MaxAngleOfRotation": 30, "MinAngleOfRotation": 2, "ExponentialDecay": 0.9
-              }
-            }
-            """;
-
         readonly HashSet<GameObject> before = new HashSet<GameObject>(Object.FindObjectsOfType<GameObject>());
-        readonly UpgradeConfig upgradeConfig = new UpgradeConfig(UpgradeJson.ToJson<JsonObject>());
-        readonly List<Object> prefabs = new List<Object>();
+        readonly UpgradeConfig upgradeConfig = new UpgradeConfig(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configs", "upgrade.json")).ToJson<JsonObject>());
 
         public readonly AssetsConfig AssetsConfig;
         public readonly GameplayAssetsFactory AssetsFactory;
@@ -50,20 +35,18 @@ namespace Kart.Tests.Gameplay
 
         public RaceSetup()
         {
-            AssetsConfig = LoadAssetsConfig();
+            var library = AssetBundleLibrary.GetInstance();
+            var loaded = false;
+            library.LoadEssentials(() => loaded = true);
+            while (!loaded)
+            {
+                EngineLoop.Step(0.02f);
+            }
 
-            var itemsBundle = ScriptableObject.CreateInstance<ItemsAssetsBundle>();
-            JsonUtility.FromJsonOverwrite("""{ "objects": [ { "PoolSize": 1 }, { "PoolSize": 3 } ] }""", itemsBundle);
-            var pooled = itemsBundle.Map.ToList();
-            pooled[0].Prefab = Prefab<Banana>("Banana");
-            pooled[1].Prefab = Prefab<Coin>("Coin");
-            prefabs.Add(itemsBundle);
-
-            var kart = Placeholder.Create("RedKart");
-            AuthorKart(kart);
-            prefabs.Add(kart);
-
-            AssetsFactory = new GameplayAssetsFactory(new Bundle(("Items Assets Bundle", itemsBundle)), new Bundle(("RedKart", kart)));
+            AssetsConfig = new GameObject("AssetsConfig").AddComponent<AssetsConfig>();
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Application.streamingAssetsPath), "BootScene", "AssetsConfig.json")), AssetsConfig);
+            AssetsConfig.Init(library);
+            AssetsFactory = new GameplayAssetsFactory(library.BundleCommon, library.BundleKartPrefabs);
             AssetsFactory.Inject(new ConfigCollection { AssetsConfig = AssetsConfig, UpgradeConfig = upgradeConfig });
 
             var track = BuildTrack(2);
@@ -73,20 +56,9 @@ namespace Kart.Tests.Gameplay
         }
 
         /// <summary>
-        /// Gives a blank kart prefab the body collider the real ones hold, tagged and layered Kart.
-        /// </summary>
-        public static void AuthorKart(GameObject prefab)
-        {
-            prefab.tag = "Kart";
-            prefab.layer = LayerMask.NameToLayer("Kart");
-            var body = prefab.AddComponent<BoxCollider>();
-            body.center = new Vector3(0f, 0.2f, 0f);
-            body.size = new Vector3(1.5f, 0.8f, 2.5f);
-        }
-
-        /// <summary>
         /// The round track as a track scene holds it, in the active scene: ground, waypoints,
-        /// finish line and a grid of that many slots behind the line, two karts abreast.
+        /// finish line, a grid of that many slots behind the line, two karts abreast, and item
+        /// boxes (placeholders, their box and mark filled in as if authored).
         /// </summary>
         public static Track BuildTrack(int gridSlots)
         {
@@ -116,54 +88,27 @@ namespace Kart.Tests.Gameplay
                 track.SpawnPoints.Add(spawn);
             }
 
+            // A row of item boxes across the track, an eighth of a lap past the line.
+            for (var i = 0; i < 4; i++)
+            {
+                var box = Placeholder.Create("ItemBox");
+                box.GetComponent<ItemBox>().RespawnTime = 2f;
+                var trigger = box.AddComponent<BoxCollider>();
+                trigger.isTrigger = true;
+                trigger.size = new Vector3(Width / 4f, 3f, 3f);
+                var placed = Object.Instantiate(box, track.transform);
+                placed.transform.position = new Vector3(Mathf.Cos(Mathf.PI / 4f), 0f, Mathf.Sin(Mathf.PI / 4f)) * (Radius + (i - 1.5f) * Width / 4f) + Vector3.up;
+                placed.transform.rotation = Quaternion.Euler(0f, -45f, 0f);
+                Object.Destroy(box);
+            }
+
             return track;
         }
 
         /// <summary>
-        /// A placeholder item prefab with its component (filled in as if authored) and trigger.
-        /// </summary>
-        GameObject Prefab<T>(string name) where T : Component
-        {
-            var prefab = Placeholder.Create(name);
-            prefab.GetComponent<T>();
-            prefab.AddComponent<SphereCollider>().isTrigger = true;
-            prefabs.Add(prefab);
-            return prefab;
-        }
-
-        /// <summary>
-        /// The boot scene's AssetsConfig: attributes and constants as the scene holds them (with
-        /// the steering curves), and the data maps loaded from the shipped common bundle.
-        /// </summary>
-        static AssetsConfig LoadAssetsConfig()
-        {
-            var library = AssetBundleLibrary.GetInstance();
-            var loaded = false;
-            library.LoadEssentials(() => loaded = true);
-            while (!loaded)
-            {
-                EngineLoop.Step(0.02f);
-            }
-
-            var assetsConfig = new GameObject("AssetsConfig").AddComponent<AssetsConfig>();
-            JsonUtility.FromJsonOverwrite(SceneData, assetsConfig);
-            AuthorCurves(assetsConfig);
-            assetsConfig.Init(library);
-            return assetsConfig;
-        }
-
-        /// <summary>
-        /// The steering curves the boot scene's AssetsConfig holds beside its JSON values.
-        /// </summary>
-        public static void AuthorCurves(AssetsConfig assetsConfig)
-        {
-            assetsConfig.Constants.SteerCurve = AnimationCurve.Constant(0f, 100f, 0.15f);
-            assetsConfig.Constants.AISteerSmoother = AnimationCurve.Constant(0f, 4f, 1f);
-        }
-
-        /// <summary>
         /// Waypoint i sits at angle (i + 1/2) of the circle's 16 parts, counterclockwise from the
-        /// finish line at angle 0, with its edges across the track and a trigger reaching well past them.
+        /// finish line at angle 0, with its edges across the track, a trigger reaching well past them and
+        /// the bots' chances of using an item there.
         /// </summary>
         static WaypointsContainer BuildWaypoints()
         {
@@ -186,6 +131,7 @@ namespace Kart.Tests.Gameplay
                 waypoint.Sequence = i;
                 waypoint.Left = Edge(go, outward * (Radius - Width / 2f));
                 waypoint.Right = Edge(go, outward * (Radius + Width / 2f));
+                waypoint.ItemChances = new ItemUsageChances { LetBehind = 0.2f, ThrowForwardStraight = 0.2f, ThrowForwardFollow = 0.2f, Consumable = 0.2f, Turbo = 0.2f };
                 waypoints.Add(waypoint);
             }
 
@@ -244,35 +190,7 @@ namespace Kart.Tests.Gameplay
                 }
             }
 
-            prefabs.ForEach(Object.Destroy);
             EngineLoop.Step(0.02f);
-        }
-
-        /// <summary>
-        /// Stands for an asset bundle: its assets by name, a blank placeholder for any other.
-        /// </summary>
-        sealed class Bundle : IAssetBundleWrapper
-        {
-            readonly Dictionary<string, Object> assets;
-
-            public Bundle(params (string name, Object asset)[] assets)
-            {
-                this.assets = assets.ToDictionary(a => a.name, a => a.asset);
-            }
-
-            public AsyncOperation LoadOperation => null;
-
-            public event Action Loaded;
-
-            public Object LoadAsset(string name)
-            {
-                return assets.TryGetValue(name, out var asset) ? asset : Placeholder.Create(name);
-            }
-
-            public bool ContainsScene(string sceneName)
-            {
-                return false;
-            }
         }
     }
 }

@@ -22,8 +22,8 @@ using Track = BRIBEVEL.Kart.Client.Gameplay.Track;
 namespace Kart.Tests.Jobs
 {
     // Race jobs from the main menu: a quick race, a cup race, and the ghost a cup race uploads. The track
-    // scenes and prefabs aren't shipped: RaceContent gives them what the race needs of them (RaceSetup's round
-    // track), and the player's kart is driven by the AI once the race starts, as in the tutorial race.
+    // scenes aren't shipped: RaceContent builds RaceSetup's round track in them. The player's kart steers
+    // under the AI handlers once the race starts, as in the tutorial race, but uses its items from the HUD.
     [Collection("EngineLoop")]
     public class RaceJobsTests
     {
@@ -31,7 +31,8 @@ namespace Kart.Tests.Jobs
 
         /// <summary>
         /// The main menu's quick race: the best kart against the server's bots for one lap of a random unlocked
-        /// track, the results to finishQuickRace and its reward to the player; a quick race uploads no ghost.
+        /// track, picking up an item box and using its item on the way, the results to finishQuickRace and its
+        /// reward to the player; a quick race uploads no ghost.
         /// </summary>
         [Fact]
         public void QuickRaceRunsOneLapAndPaysTheServersReward()
@@ -44,6 +45,9 @@ namespace Kart.Tests.Jobs
             var player = RunRace(game, null);
 
             Assert.Equal(1, player.Laps);
+            var metrics = player.GetComponent<KartMetricsBehaviour>().Gameplay;
+            Assert.True(metrics.ItemBoxesCaught > 0 && metrics.ItemsUsed > 0);
+            Assert.All(Object.FindObjectsOfType<GameplayKart>().Where(k => k.IsAI), bot => Assert.True(bot.WayPointHandler.TraveledWaypoints > 8));
             Assert.Equal("{\"kartCC\":50}", game.Server.LastRequest(Route + "startQuickRace"));
             var finish = game.Server.LastRequest(Route + "finishQuickRace");
             Assert.Equal(4, finish.Split("\"playerId\"").Length - 1);
@@ -116,7 +120,8 @@ namespace Kart.Tests.Jobs
 
         /// <summary>
         /// Steps until the race's gameplay page is presented (setup may then change the race), hands the
-        /// player's kart to the AI handlers when the race starts, and steps until the results page shows.
+        /// player's steering to the AI handlers when the race starts (their item use off, as the tutorial race has it), taps the HUD's item button while the
+        /// player holds an item, and steps until the results page shows.
         /// </summary>
         static GameplayKart RunRace(StartedGame game, Action<RaceController> setup)
         {
@@ -127,15 +132,17 @@ namespace Kart.Tests.Jobs
             race.RaceStarted += () =>
             {
                 player.GetComponent<PlayerInputHandler>().enabled = false;
-                player.gameObject.AddComponent<AIItemHandler>().AssetsConfig = BootAssetsConfig();
+                player.gameObject.AddComponent<AIItemHandler>().enabled = false;
                 player.gameObject.AddComponent<AIInputHandler>().Controllable = player.GetComponent<KartPhysics>();
-                // The bots' blank prefabs gave StartSpawners a ghost spawner each; the real ones have none.
-                foreach (var bot in race.Karts.Where(k => k.IsAI))
-                {
-                    Object.Destroy(bot.GetComponent<GhostingWaypointSpawner>());
-                }
             };
-            StepUntil(game, () => Object.FindObjectsOfType<ResultsView>().Any(), 120);
+            StepUntil(game, () =>
+            {
+                if (player.CurrentItem != ItemId.None && !player.FinishedRace)
+                {
+                    Object.FindObjectsOfType<AnalogControllerView>().Single().OnItemUp();
+                }
+                return Object.FindObjectsOfType<ResultsView>().Any();
+            }, 120);
             return player;
         }
 
@@ -154,14 +161,6 @@ namespace Kart.Tests.Jobs
         }
 
         /// <summary>
-        /// The AssetsConfig on the started game's boot object.
-        /// </summary>
-        static AssetsConfig BootAssetsConfig()
-        {
-            return Object.FindObjectsOfType<AppDelegate>().Single().GetComponent<AssetsConfig>();
-        }
-
-        /// <summary>
         /// Leaves the results for the main menu over the garage, until its deferred kart preview stands there.
         /// </summary>
         static void NextToMainMenu(StartedGame game)
@@ -173,26 +172,12 @@ namespace Kart.Tests.Jobs
         }
 
         /// <summary>
-        /// While alive, each track scene that loads gets the round track built in it. The blank kart prefabs get
-        /// the body collider the real ones hold, the results page's ranking its layout group, and the boot
-        /// scene's AssetsConfig its steering curves.
+        /// While alive, each track scene that loads gets the round track built in it, as its scene file holds it.
         /// </summary>
         sealed class RaceContent : IDisposable
         {
             public RaceContent()
             {
-                var library = AssetBundleLibrary.GetInstance();
-                foreach (var name in new[] { "RedKart", "BlueKart", "YellowKart", "GreenKart" })
-                {
-                    var prefab = (GameObject)library.BundleKartPrefabs.LoadAsset(name);
-                    if (!prefab.CompareTag("Kart"))
-                    {
-                        RaceSetup.AuthorKart(prefab);
-                    }
-                }
-                var results = (GameObject)library.BundleViewPrefabs.LoadAsset("ResultsView");
-                results.GetComponent<ResultsView>().transform.Find("rankingView").GetComponent<GridLayoutGroup>();
-                RaceSetup.AuthorCurves(BootAssetsConfig());
                 SceneManager.sceneLoaded += Build;
             }
 
