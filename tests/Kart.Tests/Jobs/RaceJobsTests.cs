@@ -58,6 +58,27 @@ namespace Kart.Tests.Jobs
         }
 
         /// <summary>
+        /// The HUD's menu button leaves a quick race for the main menu over the garage, and the next quick race
+        /// starts from there.
+        /// </summary>
+        [Fact]
+        public void MenuButtonLeavesTheRaceAndTheNextRaceStarts()
+        {
+            using var game = new StartedGame();
+            using var content = new RaceContent();
+
+            Object.FindObjectsOfType<MainMenuView>().Single().OnQuickRaceButton();
+            game.RunUntil(() => game.Wireframe.CurrentViewController is GameplayViewController, 10);
+            Object.FindObjectsOfType<GameplayView>().Single().OnMenuButton();
+            game.RunUntil(() => game.Wireframe.CurrentViewController is MainMenuViewController
+                && Object.FindObjectsOfType<GarageFeaturedKartSpawnPoint>().Any(point => point.transform.childCount > 0), 10);
+
+            Object.FindObjectsOfType<MainMenuView>().Single().OnQuickRaceButton();
+            RunRace(game, null);
+            NextToMainMenu(game);
+        }
+
+        /// <summary>
         /// The next story cup started from the story screen (its first race starts at once), run for the cup's
         /// laps; the server doesn't ask for the ghost this time.
         /// </summary>

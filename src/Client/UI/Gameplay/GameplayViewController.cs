@@ -242,6 +242,7 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
 
         private void MenuButtonCallback()
         {
+            OnDismiss();
             Wireframe.PresentPageViewController(() =>
             {
                 Wireframe.PresentMainMenu();
