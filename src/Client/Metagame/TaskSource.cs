@@ -20,7 +20,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
       type = parts[0];
       Id = parts[1];
       // Throws FormatException for a tier part that is not an integer.
-      tier = int.Parse(parts[2]);
+      tier = long.Parse(parts[2]);
     }
 
     public TaskSource(string id, string type, long tier) {

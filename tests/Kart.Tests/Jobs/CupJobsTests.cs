@@ -43,7 +43,9 @@ namespace Kart.Tests.Jobs
             Tap<MainMenuView>().OnRaceButton();
             Current<StoryViewController>(game).View.OnStartCupClick();
             // The equipped kart's 50 CC is under the cup's recommended 55: the player races anyway.
-            Tap<ChallengingRacePopupView>().OnRaceButtonClick();
+            var challenging = Tap<ChallengingRacePopupView>();
+            Assert.Contains(challenging.GetComponentsInChildren<Text>(), text => text.text.StartsWith("For this race is recommended a kart with 55CC."));
+            challenging.OnRaceButtonClick();
             game.RunUntil(RaceRequested, 5);
 
             // The story cup under way is left first, then the next one started with the equipped kart.
@@ -155,6 +157,27 @@ namespace Kart.Tests.Jobs
         }
 
         [Fact]
+        public void ExitLeavesTheRankedCupForTheMainMenu()
+        {
+            using var game = new StartedGame();
+            // In the ranked cup at its second track, beside the story cup.
+            game.Server.SetAnswer(Cup + "currentCups", Answer(Cup + "currentCups", json => json["cups"].AsArray().Add(JsonNode.Parse(
+                "{\"cupId\": \"ranked_cup_start\", \"active\": true, \"trackIndex\": 1, \"kartsStatus\": " + Karts("red", "blue", "yellow").ToJsonString() + "}"))));
+            game.Server.SetAnswer(Cup + "leaveCup", Answer(Cup + "leaveCup", json => json["cup"]["cupId"] = "ranked_cup_start"));
+            RestartShortOfSoft(game);
+
+            Tap<ContextMetagameView>().OnClicked();
+            game.RunUntil(() => Object.FindObjectsOfType<RankedCupCellView>().Any(), 5);
+            Current<RankedViewController>(game).View.OnStartCupClick();
+            Current<RankedCupViewController>(game).View.OnExitButton();
+            Tap<GenericPopupView>().OnLeftButtonClick();
+            Current<MainMenuViewController>(game);
+
+            Assert.Equal("{\"cupId\":\"ranked_cup_start\"}", game.Server.LastRequest(Cup + "leaveCup"));
+            Assert.Null(game.Caches.CupCache.RankedCup);
+        }
+
+        [Fact]
         public void FixRebuildsTheBrokenKartWithAnOwnedRebuildItem()
         {
             using var game = new StartedGame();
@@ -170,6 +193,9 @@ namespace Kart.Tests.Jobs
 
             Assert.Equal("{\"itemId\":\"rebuild1\",\"kartId\":\"kart-red\",\"cupId\":\"cup_summer_games\"}", game.Server.LastRequest(Item + "consumeRebuildItem"));
             Assert.Equal(0, game.Caches.InventoryCache.GetConsumableItem("rebuild1").Amount);
+            // The other items stay as they were.
+            Assert.Equal(2, game.Caches.InventoryCache.GetItem("rankUpBasic1").Amount);
+            Assert.Single(game.Caches.InventoryCache.Rewards);
         }
 
         [Fact]

@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using BRIBEVEL;
 using BRIBEVEL.Kart.Client.UI.Common;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using BRIBEVEL.Kart.Client.UI.Inventory;
 using BRIBEVEL.Kart.Client.UI.KartShop;
 using BRIBEVEL.Kart.Client.UI.MainMenu;
+using BRIBEVEL.Kart.Client.UI.Offer.Source;
 using Kart.Tests.Start;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -56,6 +58,27 @@ namespace Kart.Tests.Jobs
         }
 
         [Fact]
+        public void RankUpShortOfSoftSellsTheSoftGachaInItsOffer()
+        {
+            using var game = new StartedGame();
+            // 100 soft: enough for the two level ups, short of the rank up's 500. The offer sells the soft gacha for 60 hard.
+            game.Server.SetAnswer("metagame.playerHandler.authenticate", Route("metagame.playerHandler.authenticate").Replace("10000", "100"));
+            game.Quit();
+            game.Start();
+            var upgrade = Open<UpgradeViewController>(game, () => MainMenu().OnUpgradeButton());
+            upgrade.View.OnKartUpgradeLevelButton();
+            upgrade.View.OnKartUpgradeLevelButton();
+
+            upgrade.View.OnRankUpTab();
+            upgrade.View.OnKartUpgradeRankButton();
+            game.RunUntil(() => upgrade.TopMostViewController is SoftOfferViewController, 5);
+            ((SoftOfferViewController)upgrade.TopMostViewController).View.OnPurchaseClick();
+
+            Sent(game, "metagame.itemHandler.openGacha", "{\"gachaId\":\"gachaSoft\",\"openMethod\":\"currency\",\"currency\":\"hard\"}");
+            Assert.Equal(440, game.Caches.PlayerCache.Hard);
+        }
+
+        [Fact]
         public void KartShopBuysAKartForSoftAndEquipsItForTheNextRun()
         {
             using var game = new StartedGame();
@@ -96,6 +119,18 @@ namespace Kart.Tests.Jobs
         }
 
         [Fact]
+        public void KartSelectionListsEachOwnedKartOnceBeforeTheLockedOnes()
+        {
+            using var game = new StartedGame();
+            var selection = Open<KartSelectionViewController>(game, () => game.Wireframe.PresentKartSelection());
+            game.Step(10);
+
+            // kart-red and kart-blue, then GREEN_KART_T2 and YELLOW_KART_T1 locked: a locked one opens the shop.
+            Assert.Equal(4, selection.View.CellCollection.Count);
+            Open<KartShopViewController>(game, () => Tap(selection.View.CellCollection.Cell(2)));
+        }
+
+        [Fact]
         public void LevelItemsSellForTheirSoftValue()
         {
             using var game = new StartedGame();
@@ -116,6 +151,10 @@ namespace Kart.Tests.Jobs
         public void StashClaimsItsItemsAndTheTaskReward()
         {
             using var game = new StartedGame();
+            // A second reward, for task_level_up's rank: its source's tier is the task's end in milliseconds.
+            var rank = "rank-task_level_up-" + game.Caches.TaskCache.GetTaskEvent("task_level_up").GetEndDate().ToMillis();
+            game.Server.SetAnswer("metagame.itemHandler.getInventory", Route("metagame.itemHandler.getInventory").Replace("\"rewards\": [",
+                "\"rewards\": [{\"id\": \"reward-2\", \"source\": \"" + rank + "\", \"reward\": {}, \"expiresAt\": \"2061-01-01T00:00:00Z\"},"));
             var soft = game.Caches.PlayerCache.Soft;
             var selection = Open<InventorySelectionViewController>(game, () => game.Wireframe.PresentInventorySelection());
             var stash = Open<InventoryStashViewController>(game, () => selection.View.OnStashSelect());
@@ -130,6 +169,9 @@ namespace Kart.Tests.Jobs
             ((RewardStashCell)stash.View.CellCollection.Cell(0)).OnClaim();
             Sent(game, "metagame.itemHandler.claimStashRewardsByID", "{\"instanceIds\":[\"reward-1\"]}");
             Assert.Equal(soft + 100, game.Caches.PlayerCache.Soft);
+            // Claim max claims the rank reward left.
+            stash.View.OnClaimMax();
+            Sent(game, "metagame.itemHandler.claimStashRewardsByID", "{\"instanceIds\":[\"reward-2\"]}");
             Assert.Equal(0, stash.View.CellCollection.Count);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using BRIBEVEL;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using BRIBEVEL.Kart.Client.UI.Common;
@@ -105,6 +106,29 @@ namespace Kart.Tests.Jobs
             Assert.Equal("{\"taskId\":\"task_win\"}", game.Server.LastRequest("metagame.taskHandler.ranking"));
             Assert.Equal(new[] { "1 Ace", "2 Player", "3 Bee" }, ranking);
             Assert.Equal("2", Label(Child(leaderboard, "playerHighlightCell").transform, "positionLabel"));
+        }
+
+        [Fact]
+        public void TasksScreenClaimsTheRankRewardOfAFinishedTask()
+        {
+            using var game = new StartedGame();
+            // The stash's reward is task_level_up's rank reward: its source's tier is the task's end in milliseconds.
+            var rank = "rank-task_level_up-" + game.Caches.TaskCache.GetTaskEvent("task_level_up").GetEndDate().ToMillis();
+            game.Server.SetAnswer("metagame.itemHandler.getInventory", File.ReadAllText(RouteFile("metagame.itemHandler.getInventory")).Replace("milestone-task_win-10", rank));
+            game.Quit();
+            game.Start();
+
+            ((MainMenuViewController)game.Wireframe.CurrentViewController).View.OnTasksButton();
+            var tasks = (TasksViewController)game.Wireframe.CurrentViewController;
+            game.RunUntil(() => Cells<TasksCellView>(tasks.View.CellCollection).Length > 0, 5);
+            tasks.View.OnTabSelect((int)TasksViewController.TasksTab.Finished);
+            var task = Cells<TasksCellView>(tasks.View.CellCollection).Single();
+            Assert.True(Child(task, "claimBtn").activeSelf);
+            task.OnClaimRewards();
+
+            game.RunUntil(() => game.Caches.PlayerCache.Soft == 10100, 5);
+            Assert.Equal("{\"instanceIds\":[\"reward-1\"]}", game.Server.LastRequest("metagame.itemHandler.claimStashRewardsByID"));
+            Assert.False(Child(Cells<TasksCellView>(tasks.View.CellCollection).Single(), "claimBtn").activeSelf);
         }
 
         [Fact]

@@ -371,7 +371,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
 			// This soft offer loads the "OfferGacha" prefab. The prefab name does not follow the
 			// method name.
 			return new TUI.Offer.Source.SoftOfferViewController(this.bundleViewPrefabs.LoadAsset("OfferGacha") as UnityEngine.GameObject, wireframe, this, this.cacheCollection.PlayerCache,
-				this.cacheCollection.GachaCache, this.configCollection.AssetsConfig, color);
+				this.cacheCollection.GachaCache, this.configCollection.AssetsConfig, GachaConfig.SoftCurrencyGachaId, color);
 		}
 
 

@@ -390,6 +390,9 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
                 {
                     popup.Close();
                     Wireframe.PresentRequesting();
+                    // ExitCup drops the ranked cup from the cache before the answer's update comes, so
+                    // the screen stops listening first.
+                    cupCache.CacheUpdated -= CupCacheUpdated;
                     // The main menu is shown whatever the exit result, since the callback ignores
                     // its argument.
                     clientFactory.CupClient.ExitCup(cupCache.RankedCup.CupId,

@@ -451,7 +451,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
             else if (teamCC < recommendedCC)
             {
                 var popup = vcFactory.CreateChallengingRacePopupViewController(Wireframe);
-                popup.SetupChallenging(teamCC, minimumCC, start);
+                popup.SetupChallenging(teamCC, recommendedCC, start);
                 popup.PresentOver(Wireframe.CurrentViewController);
             }
             else

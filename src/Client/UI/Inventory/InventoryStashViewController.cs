@@ -208,6 +208,12 @@ namespace BRIBEVEL.Kart.Client.UI.Inventory {
             var itemMap = new ItemAmountMap();
 
             foreach (StashItem stashItem in stash.StashByType(currentStashType)) {
+                // Reward entries have no ItemId: they are claimed without the capacity check.
+                if (currentStashType == StashType.Reward) {
+                    instanceIdsToClaim.Add(stashItem.InstanceId);
+                    continue;
+                }
+
                 // Counts picks of the same item in this pass; for example, with room for 2 more of
                 // an item and 3 in the stash, only the first 2 are claimed.
                 if (!inventoryCache.CanAdd(stashItem.ItemId, itemMap.GetAmount(stashItem.ItemId) + 1)) {

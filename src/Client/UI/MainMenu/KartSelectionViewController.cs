@@ -45,9 +45,9 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
             // Owned karts come first, in the order SortByBest gives.
             var cells = kartCache.SortByBest(kartCache.KartIds)
                 .Select(k => new Cell {ItemId = k}).ToList();
-            // Unowned karts follow in reverse config order; owned ids are filtered out so no kart
-            // shows twice.
-            cells.AddRange(kartConfig.KartKeys.Reverse().Where(kartKey => !kartCache.KartIds.Contains(kartKey))
+            // Unowned karts follow in reverse config order; owned kart keys are filtered out so no
+            // kart shows twice.
+            cells.AddRange(kartConfig.KartKeys.Reverse().Where(kartKey => !kartCache.KartKeyTs.Contains(kartKey))
                 .Select(kartKey => new Cell {ItemId = kartKey}));
             
             cellController.Reset(cells.ToArray(), CreateKartSelectionCellView, CellTransition.Scale);

@@ -20,13 +20,14 @@ namespace BRIBEVEL.Kart.Client.UI.Offer.Source
         private readonly Color color;
 
         public SoftOfferViewController(GameObject viewPrefab, SceneWireframe wireframe, ViewControllerFactory vcFactory, 
-            PlayerCache playerCache, GachaCache gachaCache, AssetsConfig assetsConfig, Color color) : base(viewPrefab)
+            PlayerCache playerCache, GachaCache gachaCache, AssetsConfig assetsConfig, string gachaId, Color color) : base(viewPrefab)
         {
             this.vcFactory = vcFactory;
             this.playerCache = playerCache;
             this.wireframe = wireframe;
             this.gachaCache = gachaCache;
             this.assetsConfig = assetsConfig;
+            this.gachaId = gachaId;
             this.color = color;
         }
 
