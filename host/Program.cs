@@ -1,5 +1,5 @@
 // The engine's part of the start: builds the boot scene (its object with AppDelegate and AssetsConfig)
-// and runs the player loop until KART_RUN_SECONDS have passed or Ctrl-C.
+// and runs the player loop until the game quits, KART_RUN_SECONDS have passed or Ctrl-C.
 // Enter stands for a tap on the open popup's button (its Button's wiring is in the prefab, not shipped).
 using System;
 using System.Diagnostics;
@@ -31,7 +31,7 @@ public static class Program
         EngineLoop.Boot();
         BuildBootScene();
         var clock = Stopwatch.StartNew();
-        for (var frame = 1; !stop && clock.Elapsed < runFor; frame++)
+        for (var frame = 1; !stop && !EngineLoop.QuitRequested && clock.Elapsed < runFor; frame++)
         {
             if (Interlocked.Exchange(ref taps, 0) > 0)
                 ((GenericPopupView)Object.FindObjectOfType(typeof(GenericPopupView)))?.OnSingleButtonClick();
@@ -39,7 +39,7 @@ public static class Program
             var wait = TimeSpan.FromSeconds(frame * FrameSeconds) - clock.Elapsed;
             if (wait > TimeSpan.Zero) Thread.Sleep(wait);
         }
-        Application.Quit();
+        EngineLoop.Quit();
     }
 
     /// <summary>

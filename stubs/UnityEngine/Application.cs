@@ -23,7 +23,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
 
-        public static void Quit() { EngineLoop.Quit(); }
+        public static void Quit() { EngineLoop.QuitRequested = true; }
     }
 
     public static class SystemInfo

@@ -107,6 +107,9 @@ namespace UnityEngine
 
         public static void Pause(bool pauseStatus) { Broadcast("OnApplicationPause", pauseStatus); }
 
+        // Set by Application.Quit: the host's loop stops on it, then the host sends OnApplicationQuit (Quit).
+        public static bool QuitRequested { get; internal set; }
+
         public static void Quit() { foreach (MonoBehaviour b in behaviours.ToArray()) Messages.Call(b, "OnApplicationQuit"); }
 
         static void Broadcast(string message, object arg)

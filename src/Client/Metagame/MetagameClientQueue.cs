@@ -153,7 +153,10 @@ namespace BRIBEVEL.Kart.Client.Metagame {
                     // Handle runs the global failure path, which aborts and clears the queue;
                     // Ignore only finishes this request so the queue moves on.
                     if (failureType == RequestFailureType.Handle) {
+                        // The caller's failure first: what it closes must not take the global popup with it.
+                        failure?.Invoke(code, error);
                         handleFailure?.Invoke(code, error);
+                        return;
                     }
                     else {
                         finish?.Invoke(request.Identifier);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using BRIBEVEL.Kart.Client.UI.Common;
@@ -140,6 +141,15 @@ namespace Kart.Tests.Jobs
             Stop(game.Server)();
             Popup(game, "Connection Error").OnSingleButtonClick();
             var maintenance = Popup(game, "Maintenance");
+            // Still in maintenance: its popup comes again, though at the host's pace the answer comes within the
+            // first one's fade-out.
+            maintenance.OnSingleButtonClick();
+            for (var frame = 0; frame < 5; frame++)
+            {
+                Thread.Sleep(100);
+                game.Step(1);
+            }
+            maintenance = Popup(game, "Maintenance");
             game.Server.SetError(Authenticate, null, null);
             game.Server.SetAnswer(Authenticate, File.ReadAllText(RouteFile(Authenticate)).Replace("10000", "12345"));
             maintenance.OnSingleButtonClick();
@@ -150,7 +160,9 @@ namespace Kart.Tests.Jobs
             game.Server.SetError(Authenticate, "KAR-426", "update");
             Stop(game.Server)();
             Popup(game, "Connection Error").OnSingleButtonClick();
-            Popup(game, "Update required");
+            // Its OK quits: the host's loop stops.
+            Popup(game, "Update required").OnSingleButtonClick();
+            Assert.True(EngineLoop.QuitRequested);
         }
 
         [Fact]
@@ -194,6 +206,8 @@ namespace Kart.Tests.Jobs
 
             // Another account, linked to another player: loading it restarts the game as that player.
             facebook.OnDisconnectPress();
+            Assert.True(Child(facebook, "panelConnect").activeSelf);
+            Assert.False(Child(facebook, "labelInUse").activeSelf);
             FB.SetTestAccount("fb-2", "Sam", "fb-token-2");
             game.Server.SetError(FacebookPlayer, null, null);
             game.Server.SetAnswer(FacebookPlayer, "{\"playerId\": \"player-2\", \"accessToken\": \"token-player-2\", \"name\": \"Sam\", \"level\": 7}");

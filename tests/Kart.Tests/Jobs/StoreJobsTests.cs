@@ -112,6 +112,10 @@ namespace Kart.Tests.Jobs
             var caches = game.Caches;
 
             MainMenu(game).OnGachaButton();
+            // Refused first: the connection-error popup stays up until its Try again reconnects.
+            game.Server.SetError(BuyOffer, "KAR-500", "refused");
+            Tap(OfferCell(game, "starterOffer"));
+            TryAgain(game, BuyOffer);
             Tap(OfferCell(game, "starterOffer"));
             game.RunUntil(() => Top<StoreViewController>(game) != null, 5);
 
@@ -120,7 +124,30 @@ namespace Kart.Tests.Jobs
             Assert.Equal(11000, caches.PlayerCache.Soft);
             Assert.Equal(15, caches.InventoryCache.GetItemAmount("levelUpBasic1"));
             Assert.Single(Cells<OfferCellView>(game));
-            Assert.Equal("{\"offerID\":\"starterOffer\"}", game.Server.LastRequest("metagame.offerHandler.buyOffer"));
+            Assert.Equal("{\"offerID\":\"starterOffer\"}", game.Server.LastRequest(BuyOffer));
+        }
+
+        [Fact]
+        public void GachaTabCellOpensItsGachaForItsCostAndARefusalTakesNothing()
+        {
+            using var game = new StartedGame();
+            var player = game.Caches.PlayerCache;
+
+            MainMenu(game).OnGachaButton();
+            Store(game).View.OnTabSelect((int)StoreViewController.StoreTab.Gacha);
+            game.Server.SetError(OpenGacha, "KAR-500", "refused");
+            Tap(Named(Cells<GachaCellView>(game), "gachaCurrency"));
+            game.RunUntil(() => Top<GenericPopupViewController>(game) != null, 5);
+            Assert.Equal(500, player.Hard);
+            TryAgain(game, OpenGacha);
+
+            Store(game).View.OnTabSelect((int)StoreViewController.StoreTab.Gacha);
+            Tap(Named(Cells<GachaCellView>(game), "gachaCurrency"));
+            game.RunUntil(() => game.Wireframe.CurrentViewController is GachaResultsViewController results
+                && results.View.RewardsContent.GetComponentsInChildren<CellView>().Length == 2, 10);
+            Assert.Equal(350, player.Hard);
+            Assert.Equal(10200, player.Soft);
+            Assert.Equal("{\"gachaId\":\"gachaCurrency\",\"openMethod\":\"currency\",\"currency\":\"hard\"}", game.Server.LastRequest(OpenGacha));
         }
 
         [Fact]
@@ -178,9 +205,31 @@ namespace Kart.Tests.Jobs
             Assert.Equal("{\"itemId\":\"energyRefill\",\"amount\":1}", game.Server.LastRequest("metagame.itemHandler.buyConsumableItem"));
         }
 
+        const string BuyOffer = "metagame.offerHandler.buyOffer";
+        const string OpenGacha = "metagame.itemHandler.openGacha";
+
+        // The refused route's connection-error popup stays up; with the route answering again, its Try again
+        // reconnects to the store: the player is signed in again and the caches are reloaded.
+        static void TryAgain(StartedGame game, string route)
+        {
+            game.RunUntil(() => Top<GenericPopupViewController>(game) != null, 5);
+            game.Step(10);
+            game.Server.SetError(route, null, null);
+            var reloaded = false;
+            game.Caches.TaskCache.CacheUpdated += () => reloaded = true;
+            Top<GenericPopupViewController>(game).View.OnSingleButtonClick();
+            game.RunUntil(() => reloaded && Top<StoreViewController>(game) != null, 5);
+            Assert.NotNull(game.Server.LastRequest("metagame.playerHandler.authenticate"));
+        }
+
         static MainMenuView MainMenu(StartedGame game)
         {
             return ((MainMenuViewController)game.Wireframe.CurrentViewController).View;
+        }
+
+        static StoreViewController Store(StartedGame game)
+        {
+            return (StoreViewController)game.Wireframe.CurrentViewController;
         }
 
         static T Only<T>() where T : Object

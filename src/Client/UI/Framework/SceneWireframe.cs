@@ -615,7 +615,8 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
             popupVc.Setup(title, message);
             popupVc.SetupSingleButton(btnText, () =>
             {
-                popupVc.Close();
+                // Closed at once, as the connection-error popup is.
+                popupVc.Close(true, false);
                 presentingConnectionError = false;
                 closeAction?.Invoke();
             });

@@ -167,13 +167,14 @@ namespace BRIBEVEL.Kart.Client.UI.Settings
         }
 
         /// <summary>
-        /// Logout is skipped when the client does not allow it. The cell is not refreshed here.
+        /// Logout is skipped when the client does not allow it. The cell is refreshed at once.
         /// </summary>
         private void HandleLogout(SyncProviderType provider)
         {
             if (syncClient.CanLogout(provider))
             {
                 syncClient.Logout(provider);
+                SetupSyncProviderSettings(provider);
             }
         }
 

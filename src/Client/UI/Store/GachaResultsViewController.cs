@@ -75,7 +75,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
                 HandleGachaOpening();
             }, message =>
             {
-                // Restores local state, then returns to the previous screen.
+                // Tells of the failure, then returns to the previous screen.
                 HandleGachaOpenFailure();
                 Close();
             });
@@ -204,43 +204,10 @@ namespace BRIBEVEL.Kart.Client.UI.Store
         }
 
         /// <summary>
-        /// Mirrors HandleGachaOpening for each kind so local state matches before the request.
+        /// HandleGachaOpening runs only on success, so a refused opening has nothing to give back.
         /// </summary>
         private void HandleGachaOpenFailure()
         {
-            var itemGacha = gachaItem.Amount > 0 ? new AmountGacha(gachaItem.Gacha.Id) : gachaItem.Gacha;
-            switch (itemGacha)
-            {
-                case CurrencyGacha _:
-                    if (gachaItem.Gacha.GachaCost.Currency == "hard")
-                    {
-                        playerCache.AddHard(gachaItem.Gacha.GachaCost.Cost);
-                    }
-                    else
-                    {
-                        playerCache.AddSoft(gachaItem.Gacha.GachaCost.Cost);
-                    }
-                    break;
-
-                case FragmentGacha _:
-                    gachaItem.Fragments = Mathf.Max(0, gachaItem.Fragments + gachaItem.Gacha.GachaCost.Cost);
-                    gachaCache.SaveGachaItem(gachaItem);
-                    break;
-
-                case TimedGacha _:
-                    var item = gachaCache.GetGachaItem(gachaItem.Gacha.Id);
-                    // The countdown is cleared to now, leaving the box openable right away.
-                    item.TimeToBeAvailable = AppDateTime.UtcNow;
-                    gachaCache.SaveGachaItem(item);
-                    break;
-
-                case AmountGacha _:
-                    // Puts back the owned box that HandleGachaOpening would have counted.
-                    gachaItem.Amount++;
-                    gachaCache.SaveGachaItem(gachaItem);
-                    break;
-            }
-
             Wireframe.GarageController.ShowFeedbackMessage("Could not complete purchase.");
         }
     }

@@ -109,9 +109,7 @@ namespace BRIBEVEL.Kart.Client.UI.Store
         }
         
         /// <summary>
-        /// Gacha shares a branch with Iap, so it loads the gem store and no tab view stays visible,
-        /// because HandleViews only shows a view for Consumable, Iap, Gold or Offer. None and any
-        /// other value throw before the tab bar is updated.
+        /// None and any other value throw before the tab bar is updated.
         /// </summary>
         public void PresentTab(StoreTab tab)
         {
@@ -123,6 +121,9 @@ namespace BRIBEVEL.Kart.Client.UI.Store
                     HandleViews();
                     break;
                 case StoreTab.Gacha:
+                    InstantiateGacha();
+                    HandleViews();
+                    break;
                 case StoreTab.Iap:
                     InstantiateIap();
                     HandleViews();
@@ -213,11 +214,11 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 
         /// <summary>
         /// Shows only the view that belongs to currentTab. Controllers not yet created are skipped
-        /// by the null checks, and the gacha view is always hidden.
+        /// by the null checks.
         /// </summary>
         private void HandleViews()
         {
-            gachaViewController?.View.gameObject.SetActive(false);
+            gachaViewController?.View.gameObject.SetActive(currentTab == StoreTab.Gacha);
             consumableViewController?.View.gameObject.SetActive(currentTab == StoreTab.Consumable);
             gemsStoreViewController?.View.gameObject.SetActive(currentTab == StoreTab.Iap);
             goldStoreViewController?.View.gameObject.SetActive(currentTab == StoreTab.Gold);
