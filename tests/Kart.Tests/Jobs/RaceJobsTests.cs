@@ -2,11 +2,13 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BRIBEVEL.Kart.App;
 using BRIBEVEL.Kart.Client.Gameplay;
 using BRIBEVEL.Kart.Client.Gameplay.Ghost;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Client.UI.GameModes;
+using BRIBEVEL.Kart.Client.UI.GenericPopup;
 using BRIBEVEL.Kart.Client.UI.Gameplay;
 using BRIBEVEL.Kart.Client.UI.MainMenu;
 using BRIBEVEL.Kart.Utils.AssetBundleLibrary;
@@ -130,6 +132,32 @@ namespace Kart.Tests.Jobs
             Assert.Equal("{\"ghostId\":\"ghost-1\"}", game.Server.LastRequest(Route + "ghostUploaded"));
         }
 
+        /// <summary>
+        /// A cup race whose finish the server refuses: the connection-error popup stands over the race's TRY AGAIN
+        /// page; once its Try again has reconnected, TRY AGAIN sends the same results again and the cup advances.
+        /// </summary>
+        [Fact]
+        public void RefusedFinishIsSentAgainAfterReconnecting()
+        {
+            using var game = new StartedGame();
+            using var content = new RaceContent();
+            game.Server.SetError(Route + "finishRace", "KAR-500", "try later");
+
+            StartStoryCup(game);
+            RunRace(game, race => race.MaxLaps = 1);
+            var refused = game.Server.LastRequest(Route + "finishRace");
+            game.RunUntil(() => game.Wireframe.CurrentViewController.TopMostViewController is GenericPopupViewController, 10);
+            game.Server.SetError(Route + "finishRace", null, null);
+            Object.FindObjectsOfType<GenericPopupView>().Single().OnSingleButtonClick();
+            game.RunUntil(() => game.Server.LastRequest("metagame.playerHandler.authenticate") != null, 10);
+            game.Step(30);
+
+            Object.FindObjectsOfType<ResultsView>().Single().OnNextButton();
+            game.RunUntil(() => game.Caches.CupCache.CurrentCup.TrackIndex == 1, 10);
+            Assert.Equal(refused, game.Server.LastRequest(Route + "finishRace"));
+            game.RunUntil(() => Object.FindObjectsOfType<VictoryPopupView>().Any(), 10);
+        }
+
         static void StartStoryCup(StartedGame game)
         {
             Object.FindObjectsOfType<MainMenuView>().Single().OnRaceButton();
@@ -158,9 +186,11 @@ namespace Kart.Tests.Jobs
             };
             StepUntil(game, () =>
             {
+                // Items come and go on the wall clock: while the player holds one, the frames take real time.
                 if (player.CurrentItem != ItemId.None && !player.FinishedRace)
                 {
                     Object.FindObjectsOfType<AnalogControllerView>().Single().OnItemUp();
+                    Thread.Sleep(TimeSpan.FromSeconds(StartedGame.Frame));
                 }
                 return Object.FindObjectsOfType<ResultsView>().Any();
             }, 120);

@@ -38,7 +38,8 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
             {
                 if (resultsViewController != null)
                 {
-                    resultsViewController.Close();
+                    // Closed at once: the new page is presented over it, and its fade-out would close the new one.
+                    resultsViewController.Close(true, false);
                     resultsViewController = null;
                 }
                 
