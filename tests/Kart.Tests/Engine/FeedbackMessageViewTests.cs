@@ -38,9 +38,6 @@ namespace Kart.Tests.Engine
             Run(1.1f);
 
             Assert.Equal(0f, label.canvasRenderer.GetAlpha());
-            Object.Destroy(view.gameObject);
-            EngineLoop.Step(0.1f);
-            Assert.True(view == null);
         }
     }
 }

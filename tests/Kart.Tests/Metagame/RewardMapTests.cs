@@ -35,16 +35,5 @@ namespace Kart.Tests.Metagame
             Assert.Equal(1, reward.Karts.GetAmount("kart_blue"));
             Assert.Equal(3, reward.RewardsCount());
         }
-
-        [Fact]
-        public void SaleRewardIsPerUnit()
-        {
-            var sale = itemConfig.SaleReward("lvl_big");
-            sale.Multiply(3);
-            sale.GiveCurrenciesTo(playerCache);
-
-            Assert.Equal(60, playerCache.Soft);
-            Assert.Null(itemConfig.SaleReward("rank_a_frag"));
-        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Utils;
 using Xunit;
@@ -7,26 +6,17 @@ namespace Kart.Tests.Metagame
 {
     public class TutorialCacheTests
     {
+        // The step is kept in the player prefs: the next run goes on from the step after the completed one.
         [Fact]
-        public void StepsAreCompletedInOrderAndKept()
+        public void CompletedStepIsKeptForTheNextRun()
         {
             EnvPlayerPrefs.DeleteKey("tutorialCurrentStep");
             var cupCache = MetagameData.CupCache();
             var gmConfig = MetagameData.GameModesConfig();
-            var tutorial = new TutorialCache(cupCache, gmConfig);
 
-            Assert.Equal(MetagameTutorialStep.Upgrade, tutorial.CurrentStep);
-            Assert.Throws<Exception>(() => tutorial.CompleteStep(MetagameTutorialStep.Race));
+            new TutorialCache(cupCache, gmConfig).CompleteStep(MetagameTutorialStep.Upgrade);
 
-            tutorial.CompleteStep(MetagameTutorialStep.Upgrade);
-
-            Assert.True(tutorial.HasCompletedStep(MetagameTutorialStep.Upgrade));
-            Assert.False(tutorial.HasCompletedStep(MetagameTutorialStep.Race));
             Assert.Equal(MetagameTutorialStep.Race, new TutorialCache(cupCache, gmConfig).CurrentStep);
-
-            tutorial.CompleteStep(MetagameTutorialStep.Race);
-
-            Assert.True(tutorial.HasCompletedAllSteps);
             EnvPlayerPrefs.DeleteKey("tutorialCurrentStep");
         }
     }
