@@ -103,17 +103,7 @@ namespace UnityEngine
             phase = Phase.None;
         }
 
-        public static void Focus(bool hasFocus) { Broadcast("OnApplicationFocus", hasFocus); }
-
-        public static void Pause(bool pauseStatus) { Broadcast("OnApplicationPause", pauseStatus); }
-
         public static void Quit() { foreach (MonoBehaviour b in behaviours.ToArray()) Messages.Call(b, "OnApplicationQuit"); }
-
-        static void Broadcast(string message, object arg)
-        {
-            foreach (MonoBehaviour b in behaviours.ToArray())
-                if (!b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, message, arg);
-        }
 
         static void StartPending()
         {

@@ -150,12 +150,6 @@ namespace BRIBEVEL.Core
     {
         private Dictionary<string, SaveValue> _values = new Dictionary<string, SaveValue>();
 
-        public SaveValue this[string key]
-        {
-            get { return _values.TryGetValue(key, out var val) ? val : null; }
-            set { _values[key] = value; }
-        }
-
         public override SaveValueType GetSaveValueType()
         {
             return SaveValueType.Dictionary;

@@ -58,9 +58,9 @@ namespace BRIBEVEL.Kart.Client.Gameplay
         public Transform GliderTarget { get; set; }
         public Transform GliderStart { get; set; }
         /// <summary>
-        /// The kart's driver, the default one unless another is set.
+        /// The kart's driver.
         /// </summary>
-        public ISteerHandler SteerHandler { private get; set; } = new DefaultKartSteerHandler();
+        private ISteerHandler SteerHandler { get; } = new DefaultKartSteerHandler();
 
         /// <summary>
         /// Entering a turbo area fires a special turbo.

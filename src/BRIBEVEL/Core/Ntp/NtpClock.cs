@@ -57,7 +57,7 @@ namespace BRIBEVEL.Core.Ntp
             using (var udp = new UdpClient())
             {
                 udp.Client.ReceiveTimeout = timeoutMillis;
-                udp.Connect(MapHost(out var port), port);
+                udp.Connect(serverHost, serverPort);
                 var sent = DateTime.UtcNow;
                 udp.Send(request, request.Length);
                 IPEndPoint remote = null;
@@ -77,30 +77,6 @@ namespace BRIBEVEL.Core.Ntp
             ulong seconds = BinaryPrimitives.ReadUInt32BigEndian(packet.AsSpan(index));
             ulong fraction = BinaryPrimitives.ReadUInt32BigEndian(packet.AsSpan(index + 4));
             return ntpEpoch.AddTicks((long)(seconds * TimeSpan.TicksPerSecond + (fraction * TimeSpan.TicksPerSecond >> 32)));
-        }
-
-        /// <summary>
-        /// The server host, or the address KART_HOST_MAP ("host=ip:port;...") gives for it.
-        /// </summary>
-        private static string MapHost(out int port)
-        {
-            port = serverPort;
-            foreach (var entry in (Environment.GetEnvironmentVariable("KART_HOST_MAP") ?? "").Split(';'))
-            {
-                var parts = entry.Trim().Split('=');
-                if (parts.Length == 2 && string.Equals(parts[0], serverHost, StringComparison.OrdinalIgnoreCase))
-                {
-                    var target = parts[1].Split(':');
-                    if (target.Length > 1)
-                    {
-                        port = int.Parse(target[1]);
-                    }
-
-                    return target[0];
-                }
-            }
-
-            return serverHost;
         }
     }
 }
