@@ -1,5 +1,3 @@
-using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 
@@ -202,7 +200,7 @@ namespace BRIBEVEL.Core
 
             var stream = new SaveStream(new MemoryStream(data, 0, data.Length - sizeof(uint)));
             document.ReadBinary(new BinaryReader(stream), new KeyStore());
-            if (stream.Crc != BinaryPrimitives.ReadUInt32LittleEndian(data.AsSpan(data.Length - sizeof(uint))))
+            if (stream.Crc != new BinaryReader(new MemoryStream(data, data.Length - sizeof(uint), sizeof(uint))).ReadUInt32())
             {
                 throw new InvalidDataException("SaveDocument: CRC mismatch");
             }

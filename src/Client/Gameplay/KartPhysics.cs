@@ -313,7 +313,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 if (IsKartOnDriftState)
                 {
                     var angle = Mathf.Lerp(constants.MinDriftAngle, constants.MaxDriftAngle, (1f + steering * DriftDir) / 2f);
-                    slide = -DriftDir * MathF.Tan(angle * Mathf.Deg2Rad) * local.z;
+                    slide = -DriftDir * Mathf.Tan(angle * Mathf.Deg2Rad) * local.z;
                 }
 
                 local.x = Mathf.Lerp(local.x, slide, constants.SidewaysFriction);
@@ -407,7 +407,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 return 0f;
             }
 
-            var angle = Mathf.Lerp(constants.MinAngleOfRotation, constants.MaxAngleOfRotation, MathF.Exp(-constants.ExponentialDecay * wallHit.distance)) * Time.fixedDeltaTime;
+            var angle = Mathf.Lerp(constants.MinAngleOfRotation, constants.MaxAngleOfRotation, Mathf.Exp(-constants.ExponentialDecay * wallHit.distance)) * Time.fixedDeltaTime;
             metrics.HelperAngle += angle;
             metrics.HelperSteering += Time.fixedDeltaTime;
             return Mathf.Sign(Vector3.Dot(wallHit.normal, Pivot.right)) * angle;

@@ -46,7 +46,6 @@ namespace BRIBEVEL.Kart.Client.Metagame
       Protos.LevelUpKartArgs args = new Protos.LevelUpKartArgs
       {
         KartId = kart.Id,
-        // A level-up is paid in soft currency only and uses no items (none leave the inventory).
         UsedItems = { ItemAmountMapEx.ToItemAmountMap(Array.Empty<string>()) }
       };
 

@@ -1,5 +1,5 @@
 using System;
-using System.Buffers.Binary;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -74,8 +74,9 @@ namespace BRIBEVEL.Core.Ntp
 
         private static DateTime ReadTimestamp(byte[] packet, int index)
         {
-            ulong seconds = BinaryPrimitives.ReadUInt32BigEndian(packet.AsSpan(index));
-            ulong fraction = BinaryPrimitives.ReadUInt32BigEndian(packet.AsSpan(index + 4));
+            var reader = new BinaryReader(new MemoryStream(packet, index, 8));
+            ulong seconds = (uint)IPAddress.NetworkToHostOrder(reader.ReadInt32());
+            ulong fraction = (uint)IPAddress.NetworkToHostOrder(reader.ReadInt32());
             return ntpEpoch.AddTicks((long)(seconds * TimeSpan.TicksPerSecond + (fraction * TimeSpan.TicksPerSecond >> 32)));
         }
     }

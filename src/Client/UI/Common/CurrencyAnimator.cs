@@ -167,7 +167,7 @@ namespace BRIBEVEL.Kart.Client.UI.Common
             runningSprites.Remove(sprite);
             var oldValue = accumulator;
             accumulator += step;
-            var value = (int) accumulator - (int) oldValue;
+            var value = (int) (accumulator - oldValue);
 
             if (callback != null && step > 0f)
             {
