@@ -1,4 +1,4 @@
-// The blank placeholders that stand for prefabs, children and art that aren't written (DESIGN.md), and Unity's rule of which fields are serialized.
+// The stand-in's own placeholders (not a Unity API): blank objects for the prefabs, scene content, children and art that aren't written (a component looked up on one is added to it), prefabs shipped in their plainest form, and Unity's rule of which fields are serialized.
 using System;
 using System.Collections;
 using System.Collections.Generic;
