@@ -57,8 +57,8 @@ namespace Kart.Tests.Gameplay
 
         /// <summary>
         /// The round track as a track scene holds it, in the active scene: ground, waypoints,
-        /// finish line, a grid of that many slots behind the line, two karts abreast, and item
-        /// boxes (placeholders, their box and mark filled in as if authored).
+        /// finish line, a grid of that many slots behind the line, two karts abreast, item boxes and
+        /// the track's audio.
         /// </summary>
         public static Track BuildTrack(int gridSlots)
         {
@@ -77,7 +77,7 @@ namespace Kart.Tests.Gameplay
             finish.transform.position = new Vector3(Radius, 1f, 0f);
             var line = finish.AddComponent<BoxCollider>();
             line.isTrigger = true;
-            line.size = new Vector3(3f * Width, 4f, 1f);
+            line.size = new Vector3(2f * Radius, 10f, 1f);
             finish.AddComponent<FinishLine>();
 
             for (var i = 0; i < gridSlots; i++)
@@ -88,26 +88,41 @@ namespace Kart.Tests.Gameplay
                 track.SpawnPoints.Add(spawn);
             }
 
-            // A row of item boxes across the track, an eighth of a lap past the line.
-            for (var i = 0; i < 4; i++)
+            // Two rows of item boxes across the track, an eighth and five eighths of a lap past the line.
+            foreach (var angle in new[] { 45f, 225f })
             {
-                var box = Placeholder.Create("ItemBox");
-                box.GetComponent<ItemBox>().RespawnTime = 2f;
-                var trigger = box.AddComponent<BoxCollider>();
-                trigger.isTrigger = true;
-                trigger.size = new Vector3(Width / 4f, 3f, 3f);
-                var placed = Object.Instantiate(box, track.transform);
-                placed.transform.position = new Vector3(Mathf.Cos(Mathf.PI / 4f), 0f, Mathf.Sin(Mathf.PI / 4f)) * (Radius + (i - 1.5f) * Width / 4f) + Vector3.up;
-                placed.transform.rotation = Quaternion.Euler(0f, -45f, 0f);
-                Object.Destroy(box);
+                var across = Quaternion.Euler(0f, -angle, 0f);
+                for (var i = 0; i < 4; i++)
+                {
+                    var box = Authored<ItemBox>("ItemBox", track.transform);
+                    box.RespawnTime = 1f;
+                    box.transform.position = across * Vector3.right * (Radius + (i - 1.5f) * Width / 4f) + Vector3.up;
+                    box.transform.rotation = across;
+                    var trigger = box.gameObject.AddComponent<BoxCollider>();
+                    trigger.isTrigger = true;
+                    trigger.size = new Vector3(Width / 4f, 3f, 3f);
+                }
             }
 
+            Authored<TrackAudio>("TrackAudio", track.transform);
             return track;
         }
 
         /// <summary>
+        /// A scene object holding a T, its references filled in as if authored (a placeholder's).
+        /// </summary>
+        static T Authored<T>(string name, Transform parent) where T : Component
+        {
+            var prefab = Placeholder.Create(name);
+            prefab.GetComponent<T>();
+            var placed = Object.Instantiate(prefab, parent).GetComponent<T>();
+            Object.Destroy(prefab);
+            return placed;
+        }
+
+        /// <summary>
         /// Waypoint i sits at angle (i + 1/2) of the circle's 16 parts, counterclockwise from the
-        /// finish line at angle 0, with its edges across the track, a trigger reaching well past them and
+        /// finish line at angle 0, with its edges across the track, a trigger from the centre out as far again and
         /// the bots' chances of using an item there.
         /// </summary>
         static WaypointsContainer BuildWaypoints()
@@ -125,7 +140,7 @@ namespace Kart.Tests.Gameplay
                 go.transform.rotation = Quaternion.LookRotation(new Vector3(-outward.z, 0f, outward.x));
                 var trigger = go.AddComponent<BoxCollider>();
                 trigger.isTrigger = true;
-                trigger.size = new Vector3(3f * Width, 4f, 1f);
+                trigger.size = new Vector3(2f * Radius, 10f, 1f);
 
                 var waypoint = go.AddComponent<Waypoint>();
                 waypoint.Sequence = i;

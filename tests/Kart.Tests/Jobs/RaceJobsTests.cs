@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using BRIBEVEL.Kart.App;
 using BRIBEVEL.Kart.Client.Gameplay;
@@ -100,7 +101,10 @@ namespace Kart.Tests.Jobs
             Assert.Contains("\"cupId\":\"cup_summer_games\"", game.Server.LastRequest(Route + "startRace"));
             var finish = game.Server.LastRequest(Route + "finishRace");
             Assert.Equal(4, finish.Split("\"playerId\"").Length - 1);
-            Assert.Contains("\"kartStatus\":{\"kartId\":\"kart-red\",\"endurance\":" + player.PhysicsAttributes.Endurance + "}", finish);
+            // The kart's status carries the endurance the player finished with (items may wear it after the finish).
+            var sent = JsonNode.Parse(finish);
+            Assert.Equal("kart-red", (string)sent["kartStatus"]["kartId"]);
+            Assert.Equal((int)sent["raceResults"]["results"].AsArray().Single(r => (string)r["playerId"] == "player-1")["endurance"], (int)sent["kartStatus"]["endurance"]);
             Assert.Equal(1, game.Caches.CupCache.CurrentCup.TrackIndex);
             Assert.Equal(soft + 100, game.Caches.PlayerCache.Soft);
             game.RunUntil(() => Object.FindObjectsOfType<VictoryPopupView>().Any(), 10);
