@@ -68,6 +68,9 @@ namespace Kart.Tests.Jobs
             var upgrade = Open<UpgradeViewController>(game, () => MainMenu().OnUpgradeButton());
             upgrade.View.OnKartUpgradeLevelButton();
             upgrade.View.OnKartUpgradeLevelButton();
+            // The kart at max level, the Upgrade screen is opened afresh before the Rank tab.
+            Open<MainMenuViewController>(game, () => game.Wireframe.GarageController.View.GetComponentsInChildren<TopBarView>().Single().OnBackClick());
+            upgrade = Open<UpgradeViewController>(game, () => MainMenu().OnUpgradeButton());
 
             upgrade.View.OnRankUpTab();
             upgrade.View.OnKartUpgradeRankButton();

@@ -237,7 +237,7 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
 				// cells.
 				var cost = upgradeConfig.Rank(kart.Quality).LevelBits(kart.Level);
 				View.KartLevelUpgradeView.SetLevelUpgradeCost(cost);
-				kartCache.PreviewKart(kart, upgradeConfig.Rank(kart.Quality).LevelBits(kart.Level));
+				currentPreviewKart = kartCache.PreviewKart(kart, upgradeConfig.Rank(kart.Quality).LevelBits(kart.Level));
 
 				View.KartInfoView.SetKartPreview(currentPreviewKart, kart);
 				SetupKartAttributesPolygon();
