@@ -82,6 +82,58 @@ namespace Kart.Tests.Jobs
         }
 
         /// <summary>
+        /// A triple item picked up in a race gives three uses from the HUD's item button: the triple is the
+        /// current item until the first use, None only after the third, and no shell is left on the kart. The
+        /// bots stand still on the grid, so nothing but the button uses the shells.
+        /// </summary>
+        [Fact]
+        public void TripleItemGivesThreeUsesFromTheItemButton()
+        {
+            using var game = new StartedGame();
+            using var content = new RaceContent();
+            Object.FindObjectsOfType<MainMenuView>().Single().OnQuickRaceButton();
+            game.RunUntil(() => game.Wireframe.CurrentViewController is GameplayViewController, 10);
+            var race = Object.FindObjectsOfType<RaceController>().Single();
+            var player = race.Karts.Single(k => !k.IsAI);
+            var started = false;
+            race.RaceStarted += () => started = true;
+            StepUntil(game, () => started, 20);
+            foreach (var handler in race.Karts.Where(k => k.IsAI).SelectMany(k => k.GetComponents<IInputHandler>()))
+            {
+                handler.SetActive(false);
+            }
+
+            game.Step(10);
+            // Items come and go on the wall clock: the frames take real time while the HUD rolls the item (a
+            // second), and each use waits half a second after the last.
+            void Run(float seconds)
+            {
+                for (var frame = 0; frame * StartedGame.Frame < seconds; frame++)
+                {
+                    game.Step(1);
+                    Thread.Sleep(TimeSpan.FromSeconds(StartedGame.Frame));
+                }
+            }
+
+            player.AddItem(ItemId.TripleGreenShell);
+            Run(1.5f);
+            var seen = new ItemId[4];
+            for (var use = 0; use < 3; use++)
+            {
+                seen[use] = player.CurrentItem;
+                Object.FindObjectsOfType<AnalogControllerView>().Single().OnItemUp();
+                Run(0.6f);
+            }
+            seen[3] = player.CurrentItem;
+
+            Assert.Equal(ItemId.TripleGreenShell, seen[0]);
+            Assert.DoesNotContain(ItemId.None, seen.Take(3));
+            Assert.Equal(ItemId.None, seen[3]);
+            Assert.Empty(player.GetComponentsInChildren<BaseItem>());
+            Assert.Equal(3, player.GetComponent<KartMetricsBehaviour>().Gameplay.ItemsUsed);
+        }
+
+        /// <summary>
         /// The next story cup started from the story screen (its first race starts at once), run for the cup's
         /// laps; the server doesn't ask for the ghost this time.
         /// </summary>
