@@ -84,7 +84,7 @@ namespace Kart.Tests.Jobs
         /// <summary>
         /// A triple item picked up in a race gives three uses from the HUD's item button: the triple is the
         /// current item until the first use, None only after the third, and no shell is left on the kart. The
-        /// bots stand still on the grid, so nothing but the button uses the shells.
+        /// bots leave the track at the start, so nothing but the button uses the shells.
         /// </summary>
         [Fact]
         public void TripleItemGivesThreeUsesFromTheItemButton()
@@ -98,9 +98,9 @@ namespace Kart.Tests.Jobs
             var started = false;
             race.RaceStarted += () => started = true;
             StepUntil(game, () => started, 20);
-            foreach (var handler in race.Karts.Where(k => k.IsAI).SelectMany(k => k.GetComponents<IInputHandler>()))
+            foreach (var bot in race.Karts.Where(k => k.IsAI))
             {
-                handler.SetActive(false);
+                bot.gameObject.SetActive(false);
             }
 
             game.Step(10);
