@@ -71,8 +71,8 @@ namespace BRIBEVEL
         public bool IsCancelled => _exception is OperationCanceledException;
         public void Cancel()
         {
-            // Once the routine has failed or been cancelled, a second Cancel does nothing.
-            if (_exception != null)
+            // Once the routine has finished, failed or been cancelled, a later Cancel does nothing.
+            if (_exception != null || _owner == null)
             {
                 return;
             }
