@@ -91,7 +91,7 @@ namespace BRIBEVEL.Modules
         #region private methods
 
         /// <summary>
-        /// This builds a flat JSON object of string values with no escaping. For example, {a:1,
+        /// This builds a flat JSON object of escaped string values. For example, {a:1,
         /// b:x} becomes {"a":"1","b":"x"}. A null or empty dictionary gives "{}".
         /// </summary>
         private static byte[] DictionaryToDataArray(IDictionary<string, string> parameters)
@@ -103,10 +103,32 @@ namespace BRIBEVEL.Modules
                     if (!string.IsNullOrEmpty(content))
                         content += ",";
 
-                    content += "\"" + param.Key + "\":\"" + param.Value + "\"";
+                    content += "\"" + EscapeJson(param.Key) + "\":\"" + EscapeJson(param.Value) + "\"";
                 }
                 
             return Encoding.UTF8.GetBytes("{" + content + "}");
+        }
+
+        private static string EscapeJson(string s)
+        {
+            if (s == null) return s;
+            var sb = new StringBuilder();
+            foreach (var ch in s)
+            {
+                switch (ch)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (ch < ' ') sb.Append("\\u").Append(((int)ch).ToString("x4"));
+                        else sb.Append(ch);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         private static void GetResponse(HTTPRequest request, Action<Response> callback)
