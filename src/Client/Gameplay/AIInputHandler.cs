@@ -25,7 +25,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             set
             {
                 forcedRubberBanding = value;
-                ApplyRubberBanding(forcedRubberBanding);
+                ApplyRubberBanding(Mathf.Approximately(value, 0f) ? currentRubberBandingMultiplier : value);
             }
         }
 
@@ -110,7 +110,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             {
                 if (reverseTryTime <= 0)
                     reverseAttempts++;
-                reverseTryTime += Time.deltaTime;
+                reverseTryTime = Mathf.Max(0f, reverseTryTime) + Time.deltaTime;
                 if (reverseTryTime > 1)
                 {
                     reverseTryTime = -1;
@@ -262,7 +262,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                                   Mathf.Abs(wp.transform.InverseTransformPoint(kartPhysics.Pivot.position).x) <= 20;
             if (hasCornerAhead)
                 nextTurn = 0.8f;
-            return Mathf.Clamp01(nextTurn - Mathf.Abs(1));
+            return Mathf.Clamp01(nextTurn);
         }
 
         protected virtual float CalculateSteeringInput(Transform pivot, Vector3 nextTargetPos)
