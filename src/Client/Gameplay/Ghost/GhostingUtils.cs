@@ -31,7 +31,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
                     var lastWaypoint = wps[wps.Count - 1];
 
                     //assing sequence to the waypoints.
-                    wp.Sequence = wps.Count - 1;
+                    wp.Sequence = wps.Count;
 
                     //Next and previous.
                     wp.Previous = new List<Waypoint>() { lastWaypoint };
@@ -87,6 +87,9 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
             // https://stackoverflow.com/a/6853926
             Vector3 localRefPos = carPos - goingFromPos;
             Vector3 localDestPos = goingToPos - goingFromPos;
+
+            // Two waypoints at the same spot give no line, so use the distance to that spot.
+            if (localDestPos.sqrMagnitude == 0.0f) { return localRefPos.magnitude; }
 
             // Same projection ratio as HasPassedWaypoint; t is not clamped, so the line is treated
             // as infinite past both ends.
