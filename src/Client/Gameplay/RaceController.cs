@@ -235,8 +235,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             Countdown = 0;
             KartsFinalRanking = new List<KeyValuePair<GameplayKart, float>>();
             DisableControls();
-            // Without a CameraManager, SkipIntroduction dereferences it and throws, so a scene
-            // needs one.
+            // Without a CameraManager there is no introduction, so the countdown starts at once.
             if (CameraManager)
             {
                 RaceIntroductionStarted?.Invoke(assetsConfig.Tracks.GetById(TrackId));
@@ -245,7 +244,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             }
             else
             {
-                SkipIntroduction();
+                OnIntroductionFinished();
             }
 
             AnalyticsUtils.StartRaceEvent(TrackId);
@@ -503,8 +502,13 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
                     webRequest.SendWebRequest().completed += operation =>
                     {
-                        // Confirmation is sent whether the PUT succeeded or failed; the request
-                        // result is not checked.
+                        // Confirmation is sent only when the PUT succeeded.
+                        if (!string.IsNullOrEmpty(webRequest.error))
+                        {
+                            uploadFailed = true;
+                            return;
+                        }
+
                         raceClient.GhostUploaded(ghostId, () => uploaded = true, () => uploadFailed = true);
                     };
                 },
