@@ -100,7 +100,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
       registeredBadges.Remove(badge);
 
       if (registeredBadges.Count <= 0) {
-        // Only clears the flag, so the loop ends after its current wait.
+        // Stops the loop and clears the flag.
         StopPoll();
       }
     }
@@ -235,6 +235,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
     }
 
     private void StopPoll() {
+      StopCoroutine("Poll");
       polling = false;
       pollIndex = 0;
     }
