@@ -39,6 +39,10 @@ namespace BRIBEVEL.Kart.Client.Metagame
         {
             // The setter only clamps the top, so using more than is available can make the amount
             // negative.
+            if (Amount >= MaxAmount)
+            {
+                NextRecoverDate = AppDateTime.UtcNow.AddSeconds(secondsForIncrement);
+            }
             Amount -= useAmount;
         }
 
