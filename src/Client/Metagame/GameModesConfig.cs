@@ -82,9 +82,9 @@ namespace BRIBEVEL.Kart.Client.Metagame
             // example four entries means places 1 to 4; the fallback 4 applies only when "rewards"
             // reads as null.
             this.MaxPositionToProgress = data.Get<SimpleJson.JsonArray>("rewards")?.Count ?? 4;
-            // The first reward entry is the track win reward; indexing it throws if "rewards" is
-            // missing or empty, before the null check can help.
-            this.TrackFirstPlaceRewards = ((SimpleJson.JsonObject)data.GetWithDefault<SimpleJson.JsonArray>("rewards", null)[0])?.ToRewardMap().ToItemAmountMap() ?? new ItemAmountMap();
+            // The first reward entry is the track win reward; a missing or empty "rewards" gives
+            // an empty map.
+            this.TrackFirstPlaceRewards = ((SimpleJson.JsonObject)data.GetWithDefault<SimpleJson.JsonArray>("rewards", null)?.FirstOrDefault())?.ToRewardMap().ToItemAmountMap() ?? new ItemAmountMap();
             this.RegularRewards = data.GetWithDefault<SimpleJson.JsonObject>("regularReward", null)?.ToRewardMap().ToItemAmountMap() ?? new ItemAmountMap();
             this.FlawlessRewards = data.GetWithDefault<SimpleJson.JsonObject>("flawlessReward", null)?.ToRewardMap().ToItemAmountMap() ?? new ItemAmountMap();
             this.EndDateTime = CupEndDate(data);
