@@ -209,19 +209,21 @@ namespace BRIBEVEL.Kart.Client.Metagame
         }
 
         /// <summary>
-        /// Each entry is checked on its own against the current amounts. Two entries for the same
-        /// capped pool are not summed together.
+        /// Each entry is checked on its own against the current amounts. Level item entries are
+        /// also summed together against the shared level capacity.
         /// </summary>
         public bool CanAdd(ItemAmountMap itemAmounts)
         {
+            var levelAmount = 0;
             foreach (var item in itemAmounts)
             {
                 var itemId = item.Key;
                 var amount = item.Value;
                 if (!CanAdd(itemId, amount)) return false;
+                if (itemConfig.IsLevelItem(itemId)) levelAmount += amount;
             }
 
-            return true;
+            return levelAmount == 0 || CanAddLevelItems(levelAmount);
         }
 
         /// <summary>
