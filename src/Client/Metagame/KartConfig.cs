@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using BRIBEVEL.Kart.Utils;
 using BRIBEVEL.Kart.Utils.TypeId;
 using UnityEngine;
@@ -26,12 +27,17 @@ namespace BRIBEVEL.Kart.Client.Metagame
         public KartAssetData GetById(string kartKey)
         {
            // Keys are the asset id plus a tier suffix, and only the id is looked up.
-           var kartAssetData = base.GetById(KeyToAssetId(kartKey));
-           // Tier is written onto the shared entry, so every caller holding it sees the tier of
-           // the latest lookup.
+           var kartAssetData = CloneEntry(base.GetById(KeyToAssetId(kartKey)));
+           // Tier is written onto a copy of the entry, so each caller keeps the tier of its own
+           // lookup.
            kartAssetData.Tier = KeyToTier(kartKey);
            return kartAssetData;
         }
+
+        private static KartAssetData CloneEntry(KartAssetData source) =>
+            (KartAssetData)typeof(object)
+                .GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(source, null);
     }
 
     [Serializable]
