@@ -43,7 +43,8 @@ namespace BRIBEVEL.Kart.Client.Metagame {
 
     public string GetUserRankString() {
       if (TaskRanking != null) {
-        return GetRankString(GetPlayerRankTier());
+        int tier = GetPlayerRankTier();
+        return GetRankString(tier < Rewards.Count ? tier : -1);
       }
       return "No rank data yet";
     }
