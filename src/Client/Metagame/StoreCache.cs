@@ -10,7 +10,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
 
         public bool HasOfferAvailable {
             get {
-                if (Offers.Count > 0) {
+                if (Offers != null && Offers.Count > 0) {
                     // Only offers that have not yet expired against AppDateTime.UtcNow count.
                     return Offers.Any(o => o.ExpiresAt.ToDateTime() > AppDateTime.UtcNow);
                 }
