@@ -48,11 +48,11 @@ namespace BRIBEVEL.Kart.Client.Metagame
             
             queue.Request<BuyOfferResponse>("metagame.offerHandler.buyOffer", args, res =>
             {
-                // The offer is read from the cache before RemoveOffer below; it must still be
-                // there or this throws.
+                // The offer is read from the cache before RemoveOffer below; if it is no longer
+                // there, the price-based steps are skipped.
                 var offer = storeCache.GetOffer(offerId);
 
-                if (offer.Price.Currencies_.ContainsKey("hard")) 
+                if (offer != null && offer.Price.Currencies_.ContainsKey("hard")) 
                 {
                     // Hard currency spending is logged for analytics only when the price includes
                     // "hard".
@@ -64,8 +64,11 @@ namespace BRIBEVEL.Kart.Client.Metagame
                 // The price is subtracted from the reward before crediting, so the player cache
                 // gets the net change. For example, a reward of 100 soft bought for 30 soft
                 // credits 70.
-                resultingReward?.SubtractCurrencies(offer.Price.Currencies_.ToItemAmountMap());
-                resultingReward?.GiveCurrenciesTo(playerCache);
+                if (offer != null)
+                {
+                    resultingReward?.SubtractCurrencies(offer.Price.Currencies_.ToItemAmountMap());
+                    resultingReward?.GiveCurrenciesTo(playerCache);
+                }
                 
                 // Unlike the race clients, this uses UpdateCache rather than UpdateCacheByType.
                 inventoryCache.UpdateCache(res.Inventory);
