@@ -84,7 +84,7 @@ namespace BRIBEVEL.Kart.Client.UI.Common
             var cellTransform = transform;
             // The start x is captured before the offset so the tween returns exactly to it.
             var cellTransformX = cellTransform.position.x;
-            cellTransform.position = new Vector3(cellTransformX - translation, 0, 0);
+            cellTransform.position = new Vector3(cellTransformX - translation, cellTransform.position.y, cellTransform.position.z);
             transform
                 .DOMoveX(cellTransformX, duration)
                 .SetDelay(delay)
