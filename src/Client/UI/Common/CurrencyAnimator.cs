@@ -104,6 +104,7 @@ namespace BRIBEVEL.Kart.Client.UI.Common
             overlay.gameObject.SetActive(true);
             
             // Amount 50 with cap 20 gives 20 sprites at step 2.5. Amount 0 spawns no sprites.
+            accumulator = 0f;
             var realCount = Mathf.Max(0, Mathf.Min(amount, maxAmount));
             step = amount / (float) realCount;
             for (var i = 0; i < realCount; i++)
@@ -167,7 +168,7 @@ namespace BRIBEVEL.Kart.Client.UI.Common
             runningSprites.Remove(sprite);
             var oldValue = accumulator;
             accumulator += step;
-            var value = (int) (accumulator - oldValue);
+            var value = Mathf.RoundToInt(accumulator) - Mathf.RoundToInt(oldValue);
 
             if (callback != null && step > 0f)
             {
