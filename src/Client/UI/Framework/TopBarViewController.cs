@@ -76,6 +76,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
             playerCache.CacheUpdated -= OnPlayerCacheUpdated;
             View.PressedChangeName -= OnChangeName;
             View.PressedEnergyBar -= OnEnergyBarClicked;
+            View.PressedCurrencyView -= OnCurrencyViewClicked;
         }
         
         public void UpdateBackButton()
@@ -144,6 +145,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
         private void ScheduleDiff(int diff, int value, TopBarDiffType type)
         {
             scheduledDiffs ??= new List<TopBarDiff>();
+            scheduledDiffs.RemoveAll(d => d.DiffType == type);
             scheduledDiffs.Add(new TopBarDiff(diff, value, type));
         }
 
