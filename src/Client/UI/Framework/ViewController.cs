@@ -67,7 +67,7 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
         public void DismissViewController(ViewController viewController)
         {
             if (viewController.PresentedViewController != null)
-                DismissViewController(viewController.PresentedViewController);
+                viewController.DismissViewController(viewController.PresentedViewController);
 
             viewController.OnDismiss();
             viewController.GameObject.transform.SetParent(null, false);
