@@ -66,6 +66,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
         public void Setup()
         {
             cupCache.EnterCup(cupCache.SinglePlayerCup.CupId);
+            partyKarts.Clear();
             foreach (Metagame.Kart k in kartCache.GetKarts(kartCache.SortByBest(cupCache.CurrentCup.KartIds)))
             {
                 partyKarts.Add(new PartyKart
@@ -101,6 +102,11 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             var track = assetsConfig.Tracks.GetById(cupCache.SinglePlayerCup.TrackId);
             View.CupTrackInfoView.SetTrack(track.Name, track.Thumbnail);
 
+            View.RaceButtonAction -= RaceButtonCallback;
+            View.ExitButtonAction -= ExitButtonCallback;
+            View.FixButtonAction -= FixButtonCallback;
+            View.KartCellSelectAction -= KartCellCallback;
+            View.ShowItemsAction -= ShowItemsPopupCallback;
             View.RaceButtonAction += RaceButtonCallback;
             View.ExitButtonAction += ExitButtonCallback;
             View.FixButtonAction += FixButtonCallback;
