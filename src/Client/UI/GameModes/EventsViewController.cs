@@ -72,8 +72,10 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             }
 
             View.ResetCup();
-            // Subscribed on every OnPresent with no matching unsubscribe, so presenting the same
-            // view twice would start the cup twice per click.
+            selectedCupId = string.Empty;
+            // Removed before subscribing on every OnPresent, so presenting the same view twice
+            // still starts the cup once per click.
+            View.StartCupAction -= OnStartCup;
             View.StartCupAction += OnStartCup;
 
             if (oldestSeasonCell != null)
