@@ -59,7 +59,6 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             var isRankedActive = cupCache.Record.HasFinishedFirstSeason;
             var isSeasonOngoing = cupCache.RankedCup != null;
             View.SetRankedButtonStatus(isRankedActive, isSeasonOngoing);
-            View.SetRankedButtonStatus(false, isSeasonOngoing);
         }
 
         #endregion
