@@ -241,7 +241,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
 
             // Fills from slot 0 up; if fewer karts exist than slots, later slots keep their old
             // contents.
-            for (var i = 0; i < sortedKarts.Count && i < maxKarts; i++)
+            for (var i = 0; i < sortedKarts.Count && i < maxKarts && !sortedKarts[i].IsOnCooldown; i++)
             {
                 ChangeKartSelected(i, sortedKarts[i].Id);
             }
