@@ -77,6 +77,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             cupCache.EnterCup(cupCache.RankedCup.CupId);
             var sortedIds = kartCache.SortByBest(cupCache.RankedCup.KartIds);
             var cupKarts = kartCache.GetKarts(sortedIds);
+            partyKarts.Clear();
             foreach (var k in cupKarts)
             {
                 // Endurance is capped at the kart's own maximum, so a cup status above the physics
@@ -117,8 +118,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             View.CupTrackInfoView.SetTrack(track.Name, track.Thumbnail);
 
           
-            // These are added with +=, so presenting the screen again adds a second copy of each
-            // handler.
+            // These are added with += here and removed again in OnDismiss.
             View.RaceButtonAction += RaceButtonCallback;
             View.ExitButtonAction += ExitButtonCallback;
             View.FixButtonAction += FixButtonCallback;
@@ -154,6 +154,11 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
         public override void OnDismiss()
         {
             cupCache.CacheUpdated -= CupCacheUpdated;
+            View.RaceButtonAction -= RaceButtonCallback;
+            View.ExitButtonAction -= ExitButtonCallback;
+            View.FixButtonAction -= FixButtonCallback;
+            View.KartCellSelectAction -= KartCellCallback;
+            View.ShowItemsAction -= ShowItemsPopupCallback;
             Wireframe.GarageController.SetCameraRotationEnabled(true);
         }
 
