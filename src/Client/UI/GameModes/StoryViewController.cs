@@ -87,14 +87,14 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
             var seriesIds = tutorialCache.IsTutorialDone() ? gmConfig.SeriesConfig.StorySeriesIds : gmConfig.SeriesConfig.TutorialSeriesIds;
             var seriesId = gmConfig.SeriesIdForCup(nextCupId);
             
-            seriesList = gmConfig.SeriesConfig.StorySeriesIds.Select(sId => gmConfig.SeriesConfig.SeriesById(sId)).ToList();
-            // FindIndex gives -1 if the series is not in the story list. Both series arrows then
+            seriesList = seriesIds.Select(sId => gmConfig.SeriesConfig.SeriesById(sId)).ToList();
+            // FindIndex gives -1 if the series is not in the series list. Both series arrows then
             // stop at once.
             nextSeriesIndex = seriesList.FindIndex(s => s.Id == seriesId);
             currentSeriesIndex = nextSeriesIndex;
             View.ResetCup();
-            // SelectSeries returns early when the id equals selectedSeriesId, so the cup lists and
-            // next indices keep their earlier values.
+            // Cleared so SelectSeries always reloads the cup lists and next indices.
+            selectedSeriesId = string.Empty;
             SelectSeries(seriesId);
             // Must run after SelectSeries, because it reads the next cup indices and cup lists
             // that SelectSeries sets.
