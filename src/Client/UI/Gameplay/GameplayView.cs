@@ -218,9 +218,9 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
             Controller.SetItemSprites(null,null);
             if (tutorialStep < TutorialStep.Done)
             {
-                // While a tutorial is active, the controller falls back to Introduction gating,
-                // which can undo a later step set earlier.
-                Controller.SetTutorialMode(TutorialStep.Introduction);
+                // While a tutorial is active, the controller's gating is reapplied for the
+                // current step.
+                Controller.SetTutorialMode(tutorialStep);
                 
                 DisplayStartTurbo(false);
                 menuButton.gameObject.SetActive(false);
