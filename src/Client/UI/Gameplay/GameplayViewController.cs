@@ -190,7 +190,7 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
             View.DisplayHudElements(true);
             // Only a medium or big start boost counts as having used the start turbo, which stops
             // the tutorial hand from showing in later races.
-            if (View.StartTurbo.startTurboType == KartPhysics.TurboType.Medium || View.StartTurbo.startTurboType == KartPhysics.TurboType.Big)
+            if (View.StartTurbo != null && (View.StartTurbo.startTurboType == KartPhysics.TurboType.Medium || View.StartTurbo.startTurboType == KartPhysics.TurboType.Big))
             {
                 playerCache.SetStartTurboUsed(true);
             }
