@@ -93,6 +93,8 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
         {
             var cells = new System.Collections.Generic.List<RankingCellView>();
             var posList = new System.Collections.Generic.List<Vector3>();
+            var noCupCells = new System.Collections.Generic.HashSet<RankingCellView>();
+            rankingView.GetComponent<LayoutGroup>().enabled = true;
             foreach (var r in raceResults)
             {
                 var go = Instantiate(rankingCellPrefab, rankingView);
@@ -113,6 +115,7 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
                     if (cupResult == null)
                     {
                         rankingCell.DisableCupInfo();
+                        noCupCells.Add(rankingCell);
                     }
                     else
                     {
@@ -145,7 +148,10 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
 
                 foreach (var c in cells)
                 {
-                    c.MoveToFinalPosition(posList);
+                    if (!noCupCells.Contains(c))
+                    {
+                        c.MoveToFinalPosition(posList);
+                    }
                 }
             }
 
