@@ -37,8 +37,8 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
         #region Events
 
         /// <summary>
-        /// Handlers are only ever added here, so each extra Setup call stacks another copy and one
-        /// press then fires every registered handler.
+        /// Handlers are assigned here, so each Setup call replaces the previous ones and one
+        /// press fires only the latest registered handler.
         /// </summary>
         event System.Action PressedLeft;
         event System.Action PressedRight;
@@ -59,10 +59,10 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
         public void Setup(System.Action pressedLeft, System.Action pressedRight, System.Action pressedBuy,
             System.Action pressedEquip)
         {
-            PressedLeft += pressedLeft;
-            PressedRight += pressedRight;
-            PressedBuy += pressedBuy;
-            PressedEquip += pressedEquip;
+            PressedLeft = pressedLeft;
+            PressedRight = pressedRight;
+            PressedBuy = pressedBuy;
+            PressedEquip = pressedEquip;
 
             equipLabel.text = BRIBEVEL.Kart.Utils.Localization.Get("equip");
             equippedLabel.text = BRIBEVEL.Kart.Utils.Localization.Get("equipped");
