@@ -150,9 +150,9 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
             if (status == KartShopStatus.CanBuy)
             {
                 Sprite buySprite = null;
-                // A soft cost of -1 means no soft price, and the hard price is shown instead.
+                // A hard cost of -1 means no hard price, and the soft price is shown instead.
                 int cost = -1;
-                if (kartConfig.ShopSoftCost(currentKartKeyT) != -1)
+                if (kartConfig.ShopHardCost(currentKartKeyT) == -1)
                 {
                     buySprite = assetsConfig.MetagameItems.GetItemSprite("soft");
                     cost = kartConfig.ShopSoftCost(currentKartKeyT);
@@ -200,6 +200,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
                 .Select(k => new Cell() { ItemId = k })
                 .ToList();
 
+            listItemsRects.Clear();
             cellController.Reset(kartCells.ToArray(), CreateKartSelectionCellView, CellTransition.Scale);
         }
 
@@ -213,8 +214,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
             var kart = kartCache.KartFactory.Create(ctx.ItemId);
             var cell = vFactory.CreateKartSelectionCellView(View.GridContent, kart, false, false, false);
             cell.SetupInput(ctx.Index, (cv) => SetCurrIdx(cv.Index));
-            // Rects are only appended and never cleared, so rebuilding the cells would leave stale
-            // entries ahead of the new ones.
+            // Rects are appended here and cleared in UpdateCells before the cells are rebuilt.
             listItemsRects.Add(cell.GetComponent<RectTransform>());
             return cell;
         }
@@ -241,8 +241,8 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
 
         private void OnBuy()
         {
-            // Hard currency is checked first here while UpdateStatus shows soft first, so for a
-            // kart with both prices the charge can differ from the displayed one.
+            // Hard currency is checked first here, as BuyKart charges it; UpdateStatus shows the
+            // same price.
             bool isHardBuy = kartConfig.ShopHardCost(currentKartKeyT) != -1;
             int cost = isHardBuy ? kartConfig.ShopHardCost(currentKartKeyT) : kartConfig.ShopSoftCost(currentKartKeyT);
 
