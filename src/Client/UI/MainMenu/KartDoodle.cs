@@ -88,11 +88,9 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
         }
 
         private void InstantSnapToKart(int kart) {
-            // Rounds up to the next slot when the current rotation is past half a step, e.g. 30
-            // degrees with 45 per kart adds one slot.
-            double currentRemainder = transform.localEulerAngles.y % DegreesPerKart;
+            // Sets the Y angle straight to the requested kart's slot, whatever the current rotation.
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x,
-                (kart + (currentRemainder > (DegreesPerKartF / 2f) ? 1 : 0)) * DegreesPerKartF,
+                kart * DegreesPerKartF,
                 transform.localEulerAngles.z);
         }
 
