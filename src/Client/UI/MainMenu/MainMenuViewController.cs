@@ -242,13 +242,12 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
         private bool CheckTutorialCupAutoStart() {
             if (tutorialCache.HasCompletedAllSteps) return false;
                         
-            // The loading view is shown before the checks, so it is also shown when this returns
-            // false with no cup to start.
-            Wireframe.PresentLoadingView("loading");
+            // The loading view is shown only when a cup is continued or started.
             var maxKarts = Math.Min(kartCache.Karts.Count, 5);
             var kartIds = kartCache.Karts.Take(maxKarts).Select(k => k.Id).ToArray();
             // We attempt to continue cup if needed
             if (cupCache.IsSPStatusOngoing) {
+                Wireframe.PresentLoadingView("loading");
                 Continue();
                 return true;
             }
@@ -260,6 +259,7 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
             // The cup CC is the sum of the chosen karts' CC, e.g. karts of 50, 50 and 100 give
             // 200.
             var cc = kartCache.Karts.Take(maxKarts).Sum(k => k.CC);
+            Wireframe.PresentLoadingView("loading");
             clientFactory.CupClient.StartStoryCup(cupId, kartIds, cc, Continue);
             return true;
 
