@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BRIBEVEL.Kart.Client.Metagame;
 using BRIBEVEL.Kart.Client.UI.Framework;
 using BRIBEVEL.Kart.Client.UI.GenericPopup;
@@ -16,6 +17,7 @@ namespace BRIBEVEL.Kart.Client.UI.Settings
         private readonly SceneWireframe wireframe;
         private readonly SyncClient syncClient;
         private readonly Func<GenericPopupViewController> createGenericPopupVc;
+        private readonly HashSet<SyncProviderCellView> wiredProviderViews = new HashSet<SyncProviderCellView>();
         
         public SettingsPopupViewController(GameObject viewPrefab, SceneWireframe wireframe, 
             SyncClient syncClient, Func<GenericPopupViewController> createGenericPopupVc)
@@ -36,8 +38,7 @@ namespace BRIBEVEL.Kart.Client.UI.Settings
             View.SupportClicked += OnSupportClick;
             View.AudioSliderMoved += OnAudioMove;
             
-            // Runs on every OnPresent and adds new lambda handlers to the provider cells each
-            // time, so presenting again adds another handler to each cell event.
+            // Runs on every OnPresent; handlers are added to each provider cell only once.
             SetupSyncProvider(SyncProviderType.Facebook);
             SetupSyncProvider(SyncProviderType.GameCenter);
             SetupSyncProvider(SyncProviderType.GooglePlay);
@@ -59,9 +60,12 @@ namespace BRIBEVEL.Kart.Client.UI.Settings
             
             providerView.gameObject.SetActive(true);
             providerView.Setup();
-            providerView.ConnectPressed += () => HandleLogin(provider);
-            providerView.DisconnectPressed += () => HandleLogout(provider);
-            providerView.LoadPressed += () => HandleSync(provider);           
+            if (wiredProviderViews.Add(providerView))
+            {
+                providerView.ConnectPressed += () => HandleLogin(provider);
+                providerView.DisconnectPressed += () => HandleLogout(provider);
+                providerView.LoadPressed += () => HandleSync(provider);
+            }
             SetupSyncProviderSettings(provider);
         }
 
