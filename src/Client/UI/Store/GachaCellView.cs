@@ -169,8 +169,8 @@ namespace BRIBEVEL.Kart.Client.UI.Store
         /// </summary>
         private void Update()
         {
-            // Tests the stored gacha's kind, not the owned-box override used in Setup.
-            if (!(gachaItem?.Gacha is TimedGacha))
+            // Applies the same owned-box override used in Setup before testing the gacha's kind.
+            if (!(gachaItem?.Gacha is TimedGacha) || gachaItem.Amount > 0)
             {
                 return;
             }
