@@ -67,6 +67,7 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.Leaderboard
         private void UpdateData()
         {
 	        rankingMembers = new Dictionary<string, TaskRankingMember>();
+	        cells.Clear();
 	        foreach (var rankingMember in taskEvent.Rank.TaskRanking.Ranking)
 	        {
 		        rankingMembers.Add(rankingMember.ID, rankingMember);
