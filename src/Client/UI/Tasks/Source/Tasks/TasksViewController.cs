@@ -58,8 +58,8 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.Tasks
             this.inventoryClient = inventoryClient;
             this.taskClient = taskClient;
 
-            // Views are wired in the constructor and unwired in OnDismiss, so the subscriptions
-            // stay balanced across present and dismiss.
+            // Views are wired in the constructor, re-wired in OnPresent and unwired in OnDismiss,
+            // so the subscriptions stay balanced across present and dismiss.
             this.cellController = new CellCollectionController(-1, this, View.CellCollection);
 
             View.Close += Close;
@@ -111,6 +111,10 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.Tasks
 
         public override void OnPresent()
         {
+            View.Close -= Close;
+            View.Close += Close;
+            View.TabSelectAction -= PresentTab;
+            View.TabSelectAction += PresentTab;
             LoadTasks();
         }
 
