@@ -118,7 +118,9 @@ namespace BRIBEVEL.Kart.Utils
         {
             var obj = this.instantiate();
             // An existing PoolObject is reused so that only one component points back to the pool.
-            var component = obj.GetComponent<PoolObject>() ?? obj.AddComponent<PoolObject>();
+            var component = obj.GetComponent<PoolObject>();
+            if (component == null)
+                component = obj.AddComponent<PoolObject>();
             component.ParentPool = this;
             this.objects.Add(obj);
             obj.transform.SetParent(this.holder.transform);
