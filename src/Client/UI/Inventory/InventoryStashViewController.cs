@@ -214,9 +214,9 @@ namespace BRIBEVEL.Kart.Client.UI.Inventory {
                     continue;
                 }
 
-                // Counts picks of the same item in this pass; for example, with room for 2 more of
-                // an item and 3 in the stash, only the first 2 are claimed.
-                if (!inventoryCache.CanAdd(stashItem.ItemId, itemMap.GetAmount(stashItem.ItemId) + 1)) {
+                // Counts picks of the same item in this pass, and level items together; for example,
+                // with room for 2 more of an item and 3 in the stash, only the first 2 are claimed.
+                if (!inventoryCache.CanAdd(new ItemAmountMap(itemMap) { [stashItem.ItemId] = itemMap.GetAmount(stashItem.ItemId) + 1 })) {
                     continue;
                 }
 
