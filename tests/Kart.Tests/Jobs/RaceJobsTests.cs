@@ -189,6 +189,48 @@ namespace Kart.Tests.Jobs
         }
 
         /// <summary>
+        /// A cup race whose ghost the signed URL doesn't take (plain HTTP to the storage's HTTPS port): the
+        /// failed upload isn't confirmed with ghostUploaded.
+        /// </summary>
+        [Fact]
+        public void FailedGhostUploadIsNotConfirmed()
+        {
+            using var game = new StartedGame();
+            using var content = new RaceContent();
+            game.Server.SetAnswer(Route + "uploadGhost", "{\"ghostID\": \"ghost-1\", \"signedUrl\": \"http://config-host.example/ghosts/ghost-1\"}");
+
+            StartStoryCup(game);
+            RunRace(game, race => race.MaxLaps = 1);
+            game.RunUntil(() => game.Server.LastRequest(Route + "uploadGhost") != null, 10);
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed < TimeSpan.FromSeconds(3))
+            {
+                game.Step(1);
+            }
+
+            Assert.Null(game.Server.Uploaded("/ghosts/ghost-1"));
+            Assert.Null(game.Server.LastRequest(Route + "ghostUploaded"));
+        }
+
+        /// <summary>
+        /// A won cup race whose cup results leave a bot out: its row shows no cup points, the others move to
+        /// their cup places, and the victory popup follows.
+        /// </summary>
+        [Fact]
+        public void CupResultsWithoutABotsEntryStillEndInTheVictoryPopup()
+        {
+            using var game = new StartedGame();
+            using var content = new RaceContent();
+            var finishRace = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "routes", Route + "finishRace.json"));
+            game.Server.SetAnswer(Route + "finishRace", finishRace.Replace("{\"playerId\": \"bot-3\", \"position\": 4, \"score\": 5}", "").Replace("\"score\": 6},", "\"score\": 6}"));
+
+            StartStoryCup(game);
+            RunRace(game, race => race.MaxLaps = 1);
+
+            game.RunUntil(() => Object.FindObjectsOfType<VictoryPopupView>().Any(), 10);
+        }
+
+        /// <summary>
         /// A cup race whose finish the server refuses: the connection-error popup stands over the race's TRY AGAIN
         /// page; once its Try again has reconnected, TRY AGAIN sends the same results again and the cup advances.
         /// </summary>
