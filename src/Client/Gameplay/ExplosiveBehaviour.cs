@@ -18,7 +18,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
         /// </summary>
         public IEnumerator StartExplosion()
         {
-            yield return new WaitForSeconds((float) explosionDelayInMillis / 1000);
+            yield return new WaitForSeconds(explosionDelayInMillis / 1000);
             ExecuteExplosion();
         }
 
