@@ -26,7 +26,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
         /// </summary>
         public static RaceContext Create<TRaceController>() where TRaceController : RaceController
         {
-            var raceContext = new RaceContext
+            return new RaceContext
             {
                 Track = Object.FindObjectOfType<Track>(),
                 Waypoints = Object.FindObjectOfType<WaypointsContainer>(),
@@ -35,8 +35,6 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 CameraManager = Object.FindObjectOfType<CameraManager>(),
                 MiniMapTextures = Object.FindObjectOfType<MiniMapTextures>(),
             };
-
-            return raceContext;
         }
     }
 }
