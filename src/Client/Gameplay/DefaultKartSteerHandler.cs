@@ -38,9 +38,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
             // Airborne steering is halved, and the sign of forward speed flips steering when
             // reversing.
-            float steering = (grounded ? 1f : 0.5f) * steerInput * handling * steerCurve.Evaluate(Mathf.Abs(localVel.z)) * Mathf.Sign(localVel.z) * steeringResponse;
-
-            return steering;
+            return (grounded ? 1f : 0.5f) * steerInput * handling * steerCurve.Evaluate(Mathf.Abs(localVel.z)) * Mathf.Sign(localVel.z) * steeringResponse;
         }
     }
 }
