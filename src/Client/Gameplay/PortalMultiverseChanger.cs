@@ -33,13 +33,13 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             {
                 var kartVisuals = other.gameObject.GetComponentInParent<KartVisuals>();
 
-                var layer = ((IMultiverseLayerChangeable)kartVisuals).GetLayerMask();
+                var layer = kartVisuals.GetLayerMask();
 
                 // Add throws if the same object enters again before exiting, so overlapping or
                 // nested portal triggers would break here.
                 passedObjectsLayers.Add(other.gameObject, layer);
 
-                ((IMultiverseLayerChangeable)kartVisuals).SetLayerMask(multiAllMask);
+                kartVisuals.SetLayerMask(multiAllMask);
             }
             else if (other.gameObject.layer == LayerMask.NameToLayer("Item"))
             {
@@ -65,7 +65,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
                 passedObjectsLayers.Remove(other.gameObject);
 
-                ((IMultiverseLayerChangeable)kartVisuals).SetLayerMask(layer.value != multi2Mask.value ? multi2Mask : multi1Mask);
+                kartVisuals.SetLayerMask(layer.value != multi2Mask.value ? multi2Mask : multi1Mask);
             }
             else if (other.gameObject.layer == LayerMask.NameToLayer("Item"))
             {
