@@ -21,9 +21,9 @@ namespace BRIBEVEL.Kart.Client.Gameplay
         void Update()
         {
             noGroundHitsLimit = Mathf.CeilToInt(3.0f / Time.deltaTime);
-            var localPosition = GroundNormal.magnitude > 0.01f ? GroundNormal.normalized : transform.up;
+            var upDirection = GroundNormal.magnitude > 0.01f ? GroundNormal.normalized : transform.up;
             RaycastHit groundHit;
-            Physics.Raycast(GroundRay != null ? GroundRay.position + localPosition.normalized : transform.position + localPosition.normalized, -localPosition, out groundHit, 20.0f, LayerMask.GetMask("Track"));
+            Physics.Raycast(GroundRay != null ? GroundRay.position + upDirection.normalized : transform.position + upDirection.normalized, -upDirection, out groundHit, 20.0f, LayerMask.GetMask("Track"));
             // If the ray misses, the owner's pivot up vector stands in as the normal, so steering
             // stays stable. The miss still counts toward GroundNotFound.
             if (groundHit.collider == null && GetComponent<BaseItem>() != null && GetComponent<BaseItem>().Owner != null)
@@ -52,8 +52,8 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             transform.rotation = Quaternion.LookRotation(transform.forward, GroundNormal);
             // Eases the object toward the hit point by 4 times deltaTime of the gap each frame,
             // about 7% at 60 fps, rather than snapping to the ground.
-            Vector3 rotationVector = (transform.position-groundHit.point)*Time.deltaTime*4 ;
-            transform.position = transform.position-rotationVector;
+            Vector3 heightCorrection = (transform.position-groundHit.point)*Time.deltaTime*4 ;
+            transform.position = transform.position-heightCorrection;
         }
     }
 }
