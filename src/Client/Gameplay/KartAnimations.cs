@@ -39,7 +39,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
         private bool isSeeingAKart = false;
         private Vector3 sightTarget;
         private Quaternion startRotation;
-        private bool iCounter = false;
+        private bool easeBackThisFrame = false;
         private KartLookCollider kartLookCollider;
 
         public void Init(Animator anim, Transform head)
@@ -101,17 +101,17 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 // so the first kart seen next frame is always accepted.
                 sightTarget = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
             }
-            else if (iCounter)
+            else if (easeBackThisFrame)
             {
                 // The head only eases back to rest every other frame when no kart is seen. The
                 // toggle halves the return rate compared with the 2x factor alone.
                 HeadOfDriver.localRotation = Quaternion.Lerp(HeadOfDriver.localRotation, startRotation,
                     2.0f * Time.deltaTime);
-                iCounter = false;
+                easeBackThisFrame = false;
             }
             else
             {
-                iCounter = true;
+                easeBackThisFrame = true;
             }
         }
 
