@@ -156,13 +156,13 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             summonedEffect.Use(Visuals.Pivot);
         }
 
-        public void ExpireItem(BaseItem i)
+        public void ExpireItem(BaseItem item)
         {
-            if (summonedItems.Remove(i))
+            if (summonedItems.Remove(item))
             {
                 // Expiry counts as consumption only for items still in the list. Items that expire
                 // with time also shorten the kart's queue.
-                if (i.ExpireWithTime)
+                if (item.ExpireWithTime)
                 {
                     GameplayKart.ReduceQueue();
                 }
@@ -296,9 +296,8 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 // unparented so they stay where they are.
                 coinObj.transform.RotateAround(Visuals.Pivot.position, coinObj.transform.up, i * (360f / coinsToDrop));
                 coinObj.transform.SetParent(null);
-                Coin item = coinObj.GetComponent<Coin>();
-                item.RespawnTime = 20f;
-                item.Disappear(15f);
+                coin.RespawnTime = 20f;
+                coin.Disappear(15f);
             }
         }
 
