@@ -65,7 +65,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             set
             {
                 starPowerActive = value;
-                PhysicsAttributes.SetStartPower(value);
+                PhysicsAttributes.SetStarPower(value);
             }
         }
 

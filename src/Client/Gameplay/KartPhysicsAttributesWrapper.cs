@@ -69,7 +69,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             originalAttributes = setupAttributes.Clone();
         }
 
-        public void SetStartPower(bool active)
+        public void SetStarPower(bool active)
         {
             starPower = active;
         }
