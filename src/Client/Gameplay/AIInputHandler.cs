@@ -270,14 +270,14 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             return CalculateSteeringInput(pivot, nextTargetPos, rb.velocity);
         }
 
-        protected float CalculateSteeringInput(Transform pivot, Vector3 waypointDirection, Vector3 velocity)
+        protected float CalculateSteeringInput(Transform pivot, Vector3 targetPosition, Vector3 velocity)
         {
-            Vector3 targetRelativeToKart = (waypointDirection - pivot.position);
+            Vector3 targetRelativeToKart = (targetPosition - pivot.position);
             Vector3 targetRelativeToKartProjected = Vector3.ProjectOnPlane(targetRelativeToKart, pivot.up);
 
             // The target is offset by the velocity, so the steering takes the kart's current
             // motion into account.
-            Vector3 velocityTargetRelativeToKart = (waypointDirection - pivot.position + velocity);
+            Vector3 velocityTargetRelativeToKart = (targetPosition - pivot.position + velocity);
             Vector3 velocityTargetRelativeToKartProjected =
                 Vector3.ProjectOnPlane(velocityTargetRelativeToKart, pivot.up);
 
