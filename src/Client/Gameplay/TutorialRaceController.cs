@@ -140,19 +140,19 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             {
                 if (kart.IsAI)
                 {
-                    var baseRubberBandingMultiplier = baseMultiplier;
+                    var rubberBandingMultiplier = baseMultiplier;
                     // DistanceToPlayerInWaypoints at or above bigDistance gets highMultiplier;
                     // between smallDistance and bigDistance gets lowMultiplier; below
                     // smallDistance keeps baseMultiplier. With 2 and -2, a value of 0 gives low.
                     if (kart.DistanceToPlayerInWaypoints >= bigDistance)
                     {
-                        baseRubberBandingMultiplier = highMultiplier;
+                        rubberBandingMultiplier = highMultiplier;
                     }
                     else if (kart.DistanceToPlayerInWaypoints >= smallDistance)
                     {
-                        baseRubberBandingMultiplier = lowMultiplier;
+                        rubberBandingMultiplier = lowMultiplier;
                     }
-                    kart.GetComponent<AIInputHandler>().ForcedRubberBanding = baseRubberBandingMultiplier;
+                    kart.GetComponent<AIInputHandler>().ForcedRubberBanding = rubberBandingMultiplier;
                 }
             }
         }
