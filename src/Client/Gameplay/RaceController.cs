@@ -216,8 +216,8 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             {
                 if (!KartsFinalRanking.Exists((kvp) => kvp.Key.PlayerId == kart.PlayerId))
                 {
-                    float randomTimeBasedOnKartPosition = Time * (1 + (0.1f * (kartPosition + 1)));
-                    KartsFinalRanking.Add(new KeyValuePair<GameplayKart, float>(kart, randomTimeBasedOnKartPosition));
+                    float timeBasedOnKartPosition = Time * (1 + (0.1f * (kartPosition + 1)));
+                    KartsFinalRanking.Add(new KeyValuePair<GameplayKart, float>(kart, timeBasedOnKartPosition));
                     kartPosition++;
                 }
             }
@@ -606,9 +606,9 @@ namespace BRIBEVEL.Kart.Client.Gameplay
             for (int i = 0; i < KartsFinalRanking.Count; i++)
             {
                 int position = i + 1;
-                var result1 = KartsFinalRanking[i];
-                GameplayKart kart = result1.Key;
-                float time = result1.Value;
+                var rankingEntry = KartsFinalRanking[i];
+                GameplayKart kart = rankingEntry.Key;
+                float time = rankingEntry.Value;
 
                 var raceResult = new RaceResult()
                 {
