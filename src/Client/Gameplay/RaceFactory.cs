@@ -405,9 +405,9 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
                 aiInputHandler.Controllable = kartPhysics;
 
-                var kartAiHandler = player.AddComponent<AIStartTurboHandler>();
+                var aiStartTurboHandler = player.AddComponent<AIStartTurboHandler>();
 
-                kartAiHandler.StartTurbo = kartPhysics.gameObject.GetComponent<StartTurbo>();
+                aiStartTurboHandler.StartTurbo = kartPhysics.gameObject.GetComponent<StartTurbo>();
 
                 player.GetComponent<KartMiniMap>().SetBackground(true);
 
