@@ -85,9 +85,9 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
         public void InitPools()
         {
-            foreach (var pair in itemsAssetsBundle.Map)
+            foreach (var prefabData in itemsAssetsBundle.Map)
             {
-                Object prefab = pair.Prefab;
+                Object prefab = prefabData.Prefab;
                 // Pools are keyed by prefab name, so ItemData.PrefabName and "Coin" must match
                 // prefab names in the bundle; a later duplicate name replaces the earlier pool.
                 string name = prefab.name;
@@ -95,7 +95,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay
                 ObjectPool pool = new ObjectPool(
                     () => GameObject.Instantiate(prefab) as GameObject,
                     name,
-                    pair.PoolSize,
+                    prefabData.PoolSize,
                     true
                 );
 
