@@ -60,13 +60,12 @@ namespace BRIBEVEL.Kart.Client.Gameplay
         /// </summary>
         private void OnExplosion(Collider[] collidersAffected)
         {
-            var length = collidersAffected.Length;
-            if (length != 0)
+            if (collidersAffected.Length != 0)
             {
-                foreach (var kart in collidersAffected)
+                foreach (var kartCollider in collidersAffected)
                 {
-                    var theKart = kart.GetComponentInParent<KartItem>();
-                    HitKart(theKart);
+                    var kartItem = kartCollider.GetComponentInParent<KartItem>();
+                    HitKart(kartItem);
                 }
             }
             Expire();
