@@ -49,10 +49,10 @@ namespace BRIBEVEL.Kart.Client.Gameplay
 
         private void OnBombExploded(Collider[] collidersAffected)
         {
-            foreach (var kart in collidersAffected)
+            foreach (var kartCollider in collidersAffected)
             {
-                var theKart = kart.GetComponentInParent<KartItem>();
-                if (theKart && (!ignoreOwner || theKart != Owner)) HitKart(theKart);
+                var kartItem = kartCollider.GetComponentInParent<KartItem>();
+                if (kartItem && (!ignoreOwner || kartItem != Owner)) HitKart(kartItem);
             }
 
             Expire();
