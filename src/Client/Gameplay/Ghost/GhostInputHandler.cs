@@ -166,8 +166,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
                     // Prediction path: searches for the steer value whose predicted arc best
                     // matches the upcoming waypoints, then remembers it for the next call.
                     steerInput = currentInput;
-                    var error        = pathError;
-                    var itResult     = StepPrediction(steerInput, Time.fixedDeltaTime, error, waypointPositions);
+                    var itResult     = StepPrediction(steerInput, Time.fixedDeltaTime, pathError, waypointPositions);
 
                     steerInput = itResult.Item2;
                     currentInput = steerInput;
@@ -187,8 +186,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
                     waypointPositions[i] = auxWp.Position;
                     if (auxWp.Next.Count > 0)
                     {
-                        var auxDistance = (auxWp.Next[0].Position - auxWp.Position).magnitude;
-                        distanceWayPoints += auxDistance;
+                        distanceWayPoints += (auxWp.Next[0].Position - auxWp.Position).magnitude;
                         auxWp              = auxWp.Next[0];
                     }
                 }
@@ -285,13 +283,12 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
             var toNext = next.Position    - current.Position;
             var toCar  = next.Position - kartPhysics.Pivot.position;
 
-            // Despite the name, this is the cross-track value reused as a progress measure along
-            // the segment.
-            var alongPath = GhostingUtils.GetCrossTrackError(kartPhysics.Pivot.position, current.Position, next.Position);
+            // This is the cross-track value reused as a progress measure along the segment.
+            var crossTrackError = GhostingUtils.GetCrossTrackError(kartPhysics.Pivot.position, current.Position, next.Position);
 
             // Advancing is suppressed while drifting, but the passed-waypoint loop below still
             // advances.
-            if (alongPath > toNext.magnitude - alongPath && toCar.magnitude < waypointDistanceThreshold &&
+            if (crossTrackError > toNext.magnitude - crossTrackError && toCar.magnitude < waypointDistanceThreshold &&
                    !kartPhysics.Drifting)
             {
                 SetNext();
@@ -467,8 +464,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
             verticeArray[0] = kartHead;
             verticeArray[1] = waypoint;
             verticeArray[2] = predictionPoint;
-            float auxArea = GeometryUtils.AreaOfPolygon(ref verticeArray);
-            sum += auxArea;
+            sum += GeometryUtils.AreaOfPolygon(ref verticeArray);
             idxWp++;
             while (idxWp < predictions.Length && idxP < predictions.Length)
             {
@@ -480,8 +476,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
                 verticeArray[1] = waypointBefore;
                 verticeArray[2] = predictionPoint;
 
-               auxArea = GeometryUtils.AreaOfPolygon(ref verticeArray);
-               sum      += auxArea;
+               sum += GeometryUtils.AreaOfPolygon(ref verticeArray);
 
                 // Advances the two indices alternately so each triangle shares an edge with the
                 // previous one.
