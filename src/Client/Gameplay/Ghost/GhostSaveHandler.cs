@@ -31,8 +31,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
         
         private void ThreadProcess()
         {
-            string auxJson = JsonUtility.ToJson(saveToConvert);
-            CurrentSave = auxJson;
+            CurrentSave = JsonUtility.ToJson(saveToConvert);
         }        
         
         
@@ -43,8 +42,7 @@ namespace BRIBEVEL.Kart.Client.Gameplay.Ghost
         public override void Save(KartGhostSave ghostSave, string trackId, Action<bool> onSaveDone)
         {
             saveToConvert = ghostSave;
-            string auxJson = JsonUtility.ToJson(saveToConvert);
-            CurrentSave = auxJson;
+            CurrentSave = JsonUtility.ToJson(saveToConvert);
             onSaveDone?.Invoke(true);
         }
     }
