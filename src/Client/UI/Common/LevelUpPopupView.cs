@@ -41,13 +41,13 @@ namespace BRIBEVEL.Kart.Client.UI.Common
             noRewardsLabel.text       = Localization.Get("no_rewards");
             buttonLabel.text          = Localization.Get("ok");
 
-            var rewardsTransform = newLevelLabel.GetComponent<RectTransform>();
+            var newLevelTransform = newLevelLabel.GetComponent<RectTransform>();
             // Scale resets to one first, so the punch starts from normal size even after an
             // interrupted earlier punch.
-            rewardsTransform.localScale = Vector3.one;
+            newLevelTransform.localScale = Vector3.one;
 
             // Swells the new level label by up to a quarter, with 5 oscillations over one second.
-            rewardsTransform.DOPunchScale(punch: Vector3.one * 0.25f, duration:1.0f, vibrato: 5, elasticity: 1.0f);
+            newLevelTransform.DOPunchScale(punch: Vector3.one * 0.25f, duration:1.0f, vibrato: 5, elasticity: 1.0f);
         }
 
         public void SetNoRewardsVisible(bool visible)
