@@ -69,10 +69,7 @@ namespace BRIBEVEL.Kart.Client.UI.Common
             amountLabel.text = $"{amount} / {maxAmount}";
         }
 
-        /// <summary>
-        /// This toggles the value panel, not the amount panel.
-        /// </summary>
-        public void ShowAmountPanel(bool showPanel)
+        public void ShowValuePanel(bool showPanel)
         {
             valuePanel.gameObject.SetActive(showPanel);
         }

@@ -259,8 +259,8 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
 
       gachaRewardCell.SetupWithSprite (kart.Icon);
       gachaRewardCell.SetupWithTier (kart.Tier);
-      // The amount panel is shown only for a newly won kart, not for one the player already owned.
-      gachaRewardCell.ShowAmountPanel (!isOldKart);
+      // The value panel is shown only for a newly won kart, not for one the player already owned.
+      gachaRewardCell.ShowValuePanel (!isOldKart);
 
       return gachaRewardCell;
     }
