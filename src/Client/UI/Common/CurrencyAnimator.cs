@@ -129,8 +129,8 @@ namespace BRIBEVEL.Kart.Client.UI.Common
                 var delayFactor = 1f * speedFactor * it / sprites.Count;
                 var angle = angleDistribution.Next();
                 // Picks a random point 30 to 200 units from origin at a random angle.
-                var radius = spawnDistribution.Next() * new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f);
-                var spawnPosition = origin + radius;
+                var offset = spawnDistribution.Next() * new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f);
+                var spawnPosition = origin + offset;
 
                 var sequence = DOTween.Sequence();
                 // Every show clip plays at time zero. The movement clip and the move start
@@ -156,9 +156,8 @@ namespace BRIBEVEL.Kart.Client.UI.Common
 
         private Sequence CreateDestinationAction(AnimatedCurrency sprite, float time, bool withVariance)
         {
-            Vector3 position = destination;
             var sequence = DOTween.Sequence();
-            sequence.Append(sprite.gameObject.transform.DOMove(position, time).SetEase(Ease.InQuad));
+            sequence.Append(sprite.gameObject.transform.DOMove(destination, time).SetEase(Ease.InQuad));
             sequence.AppendCallback(() => FinishSprite(sprite));
             return sequence;
         }
