@@ -9,11 +9,11 @@
         public float MaxValue;
         public float Value;
 
-        public AttributesData(float min, float max, float v)
+        public AttributesData(float min, float max, float value)
         {
             MinValue = min;
             MaxValue = max;
-            Value = v;
+            Value = value;
         }
     }
 }
