@@ -308,11 +308,11 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
 
     public CellView CreateLeaderboardCellView (Transform cellParent, string position, string name)
     {
-      var taskInfoCellView = GameObject.Instantiate (bundleViewPrefabs.LoadAsset ("LeaderboardCell") as GameObject, cellParent, false).GetComponent<LeaderboardCell> ();
+      var leaderboardCellView = GameObject.Instantiate (bundleViewPrefabs.LoadAsset ("LeaderboardCell") as GameObject, cellParent, false).GetComponent<LeaderboardCell> ();
 
-      taskInfoCellView.Setup (name, position);
+      leaderboardCellView.Setup (name, position);
 
-      return taskInfoCellView;
+      return leaderboardCellView;
     }
 
     public TasksCellView CreateTasksCellView (Transform cellParent, TaskEvent taskEvent, bool hasRewardsToClaim)
@@ -346,9 +346,9 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
 
     public RankedCupCellView CreateRankedCupCell (string id, Action<string> click)
     {
-      var storyCupCell = GameObject.Instantiate (bundleViewPrefabs.LoadAsset ("RankedCupCell") as GameObject).GetComponent<RankedCupCellView> ();
-      storyCupCell.Setup (id, Localization.Get (id).First ().ToString (), click);
-      return storyCupCell;
+      var rankedCupCell = GameObject.Instantiate (bundleViewPrefabs.LoadAsset ("RankedCupCell") as GameObject).GetComponent<RankedCupCellView> ();
+      rankedCupCell.Setup (id, Localization.Get (id).First ().ToString (), click);
+      return rankedCupCell;
     }
 
     public StorySeriesCellView CreateStorySeriesCell (string id, bool selected, Action<string, bool> click)
