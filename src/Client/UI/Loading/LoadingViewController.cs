@@ -20,9 +20,8 @@ namespace BRIBEVEL.Kart.Client.UI.Loading
 
 		public void RequestUpdate()
 		{
-			// The upper bound is exclusive, so indexes are 0 to 4; it must match the five tips
-			// below or the lookup fails.
-			var index = UnityEngine.Random.Range(0, 5);
+			// The upper bound is exclusive, so indexes are 0 to Count - 1.
+			var index = UnityEngine.Random.Range(0, loadingMessages.Count);
 			View.SetupLoadingMessage(loadingMessages[index]);
 		}
 
