@@ -127,7 +127,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
                 sign = -1;
             }
 
-            int aux = 0;
+            int targetIndex = 0;
             float minDis = float.PositiveInfinity;
 
             for (int i = 0; i < _listItemsRects.Count; i++)
@@ -137,7 +137,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
 
                 if (Mathf.Abs(dis) < Mathf.Abs(minDis))
                 {
-                    aux = i;
+                    targetIndex = i;
                     minDis = dis;
                 }
             }
@@ -148,21 +148,21 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
             {
                 if (sign == 1)
                 {
-                    if (minDis < 0 && aux < _listItemsRects.Count - 1)
+                    if (minDis < 0 && targetIndex < _listItemsRects.Count - 1)
                     {
-                        aux += 1;
+                        targetIndex += 1;
                     }
                 }
                 else if (sign == -1)
                 {
-                    if (minDis > 0 && aux > 0)
+                    if (minDis > 0 && targetIndex > 0)
                     {
-                        aux -= 1;
+                        targetIndex -= 1;
                     }
                 }
             }
 
-            _currentItem = aux;
+            _currentItem = targetIndex;
 
             _dragging = false;
 
