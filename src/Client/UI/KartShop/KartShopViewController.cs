@@ -177,7 +177,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
             cellController.PerformAnimation(CellTransition.Scale);
             // The carousel reports indices, mapped back through shopKartKeyTs; cells are created
             // in that same order.
-            View.ScrollViewSelection.EventTankSelected += (idx) =>
+            View.ScrollViewSelection.EventKartSelected += (idx) =>
             {
                  SetCurrentKartKeyT(shopKartKeyTs[idx]);
             };

@@ -9,7 +9,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
 {
     /// <summary>
     /// Snapping carousel: moves content toward a target position each frame and raises
-    /// EventTankSelected once it settles.
+    /// EventKartSelected once it settles.
     /// </summary>
     public class ScrollViewSelection : MonoBehaviour
     {
@@ -20,7 +20,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
         [SerializeField]
         private ScrollRect _scrollRect;
 
-        public event System.Action<int> EventTankSelected;
+        public event System.Action<int> EventKartSelected;
 
         [SerializeField]
         private bool _momentum;
@@ -226,7 +226,7 @@ namespace BRIBEVEL.Kart.Client.UI.KartShop
         {
             // Waits one frame so layout and position are final before listeners react.
             yield return null;
-            EventTankSelected?.Invoke(_currentItem);
+            EventKartSelected?.Invoke(_currentItem);
         }
 
         public void DragStarted()
