@@ -41,8 +41,8 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
         private void Update()
         {
             // The provider is polled on every second frame, not every frame.
-            var oddFrame = Time.frameCount % 2 == 0;
-            if (oddFrame)
+            var evenFrame = Time.frameCount % 2 == 0;
+            if (evenFrame)
             {
                 return;
             }

@@ -41,8 +41,8 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
         private void Update()
         {
             // The context is worked out again on every second frame.
-            var oddFrame = Time.frameCount % 2 == 0;
-            if (oddFrame)
+            var evenFrame = Time.frameCount % 2 == 0;
+            if (evenFrame)
             {
                 return;
             }

@@ -39,8 +39,8 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
         private void Update()
         {
             // Offer availability and the timer are refreshed on every second frame.
-            var oddFrame = Time.frameCount % 2 == 0;
-            if (oddFrame)
+            var evenFrame = Time.frameCount % 2 == 0;
+            if (evenFrame)
             {
                 return;
             }
