@@ -262,9 +262,9 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
 			// Players with a kart above rank 1, or one waiting on a rank up, get the mode picker;
 			// anyone else goes straight to story mode through a hidden game modes controller that
 			// is destroyed straight after.
-			var starter = kartCache.Karts.Any(k => k.Rank > 1);
-			var stimulate = kartCache.Karts.Any(k => k.ReachedMaxLevel && !k.ReachedMaxRank);
-			if (starter || stimulate)
+			var anyKartIsUpgradeable = kartCache.Karts.Any(k => k.Rank > 1);
+			var anyKartIsRankable = kartCache.Karts.Any(k => k.ReachedMaxLevel && !k.ReachedMaxRank);
+			if (anyKartIsUpgradeable || anyKartIsRankable)
 			{
 				Wireframe.PresentGameModes(null);
 			}
@@ -284,10 +284,10 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
 
 		private void UpdateKartView()
 		{
-			var card = kartCache.GetKart(currentKartId);
-			View.KartInfoView.SetKart(card);
+			var kart = kartCache.GetKart(currentKartId);
+			View.KartInfoView.SetKart(kart);
 			// The tab counts as maxed out when the quality's level reaches the kart's max level.
-			View.KartLevelUpgradeView.SetMaxedOut(card.Quality.Level >= card.MaxLevel);
+			View.KartLevelUpgradeView.SetMaxedOut(kart.Quality.Level >= kart.MaxLevel);
 
 			// Upgrade level
 			levelCellsController.DeselectAll();
@@ -302,13 +302,13 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
 
 		private void UpdateRankCells()
 		{
-			var card = kartCache.GetKart(currentKartId);
-			var rankConfig = upgradeConfig.Rank(card.Quality);
+			var kart = kartCache.GetKart(currentKartId);
+			var rankConfig = upgradeConfig.Rank(kart.Quality);
 
 			var rankItems = new List<Cell>();
 			// A kart at max rank gets an empty rank grid, but the button is still enabled from the
 			// item check below.
-			if (!card.ReachedMaxRank)
+			if (!kart.ReachedMaxRank)
 			{
 				foreach (var pair in rankConfig.NeededUpgradeItems())
 				{
