@@ -56,12 +56,12 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
             float radius = Radius;
 
             int count = kartGameObjects.Count;
-            int instSnap = 0;
+            int currentKartIndex = 0;
 
             for (int i = 0; i < count; i++) {
                 var kartGameObject = kartGameObjects[i];
                 if (kartGameObject.name == currentKartId) {
-                    instSnap = i;
+                    currentKartIndex = i;
                 }
 
                 kartGameObject.transform.SetParent(transform);
@@ -75,7 +75,7 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
                 kartGameObject.transform.localScale = targetScale / 2f;
             }
 
-            InstantSnapToKart(instSnap);
+            InstantSnapToKart(currentKartIndex);
         }
 
         private void Update() {
@@ -87,37 +87,35 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
             UpdateKartScales();
         }
 
-        private void InstantSnapToKart(int kart) {
+        private void InstantSnapToKart(int kartIndex) {
             // Sets the Y angle straight to the requested kart's slot, whatever the current rotation.
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x,
-                kart * DegreesPerKartF,
+                kartIndex * DegreesPerKartF,
                 transform.localEulerAngles.z);
         }
 
         public void InstantSnapToKart(string kartId) {
             bool found = false;
-            int fndex = 0;
-            for (fndex = 0; fndex < kartGameObjects.Count; fndex++) {
-                if (kartGameObjects[fndex].name == kartId) {
+            int index = 0;
+            for (index = 0; index < kartGameObjects.Count; index++) {
+                if (kartGameObjects[index].name == kartId) {
                     found = true;
                     break;
                 }
             }
 
             if (found) {
-                InstantSnapToKart(fndex);
+                InstantSnapToKart(index);
             }
         }
 
         public void InstantSnapToKartLeft() {
             // C# remainder keeps the sign, so from index 0 this yields -1.
-            var k = (selectedKartIndex - 1) % kartGameObjects.Count;
-            InstantSnapToKart(k);
+            InstantSnapToKart((selectedKartIndex - 1) % kartGameObjects.Count);
         }
 
         public void InstantSnapToKartRight() {
-            var k = (selectedKartIndex + 1) % kartGameObjects.Count;
-            InstantSnapToKart(k);
+            InstantSnapToKart((selectedKartIndex + 1) % kartGameObjects.Count);
         }
 
         private void UpdateSelectedKart() {
