@@ -10,10 +10,10 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
         public override void SetObject(GameObject kart)
         {
             this.Clear();
-            var kartParentTransform = kart.transform;
-            kartParentTransform.SetParent(this.transform);
-            kartParentTransform.localPosition = Vector3.zero;
-            kartParentTransform.localRotation = Quaternion.Euler(0, 0, 0);
+            var kartTransform = kart.transform;
+            kartTransform.SetParent(this.transform);
+            kartTransform.localPosition = Vector3.zero;
+            kartTransform.localRotation = Quaternion.Euler(0, 0, 0);
         }
     }
 }
