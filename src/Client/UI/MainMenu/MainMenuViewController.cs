@@ -71,7 +71,7 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
             View.SetContextOffer(contextOfferVc.View);
         }
 
-        private void RandomizeKartPreview() {
+        private void ShowEquippedKartPreview() {
             Wireframe.GarageController.SetFeaturedKart(kartCache.GetKart(kartCache.EquippedKartId));
         }
 
@@ -89,7 +89,7 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu {
             // tutorial step takes over, the preview and pending offer are skipped.
             AsyncUtils.DelayAction(() => {
                 if (CheckTutorial()) return;
-                RandomizeKartPreview();
+                ShowEquippedKartPreview();
                 CheckPendingOffers();
             }, 32);
         }
