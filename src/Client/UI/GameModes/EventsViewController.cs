@@ -22,8 +22,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
         private readonly ViewFactory vFactory;
         private readonly ViewControllerFactory vcFactory;
 
-        private CellCollectionController cellController1;
-        private CellCollectionController cellController2;
+        private CellCollectionController regularRewardsCellController;
+        private CellCollectionController flawlessRewardsCellController;
 
         /// <summary>
         /// Empty until a cup is picked; OnStartCup treats empty or whitespace as "no cup selected".
@@ -52,8 +52,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
         {
             // Controllers are rebuilt on every present, so rewards from an earlier presentation
             // are not reused.
-            cellController1 = new CellCollectionController(-1, null, View.RewardsCellCollection);
-            cellController2 = new CellCollectionController(-1, null, View.FlawlessCellCollection);
+            regularRewardsCellController = new CellCollectionController(-1, null, View.RewardsCellCollection);
+            flawlessRewardsCellController = new CellCollectionController(-1, null, View.FlawlessCellCollection);
 
             View.ClearEvents();
 
@@ -150,7 +150,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
 
             // Each cell's value is read back from RegularRewards by the item id, so keys must
             // match the dictionary exactly.
-            cellController1.Reset(cells.ToArray(),
+            regularRewardsCellController.Reset(cells.ToArray(),
                 ctx => vFactory.CreateMetagameItemCellViewWithValue(View.RewardsGridContent, ctx.ItemId,
                     cup.RegularRewards[ctx.ItemId]), CellTransition.Scale);
 
@@ -158,17 +158,17 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             View.SetRegularRewardsVisible(cells.Count > 0);
 
             // Setup FlawlessRewards
-            var cells2 = new List<Cell>();
+            var flawlessCells = new List<Cell>();
             foreach (var keyReward in cup.FlawlessRewards)
             {
-                cells2.Add(new Cell{ItemId = keyReward.Key});
+                flawlessCells.Add(new Cell{ItemId = keyReward.Key});
             }
 
-            cellController2.Reset(cells2.ToArray(),
+            flawlessRewardsCellController.Reset(flawlessCells.ToArray(),
                 ctx => vFactory.CreateMetagameItemCellViewWithValue(View.FlawlessGridContent, ctx.ItemId,
                     cup.FlawlessRewards[ctx.ItemId]), CellTransition.Scale);
 
-            View.SetFlawlessRewardsVisible(cells2.Count > 0);
+            View.SetFlawlessRewardsVisible(flawlessCells.Count > 0);
         }
 
         private void OnStartCup()
