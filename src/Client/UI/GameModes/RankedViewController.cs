@@ -28,8 +28,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
         private readonly ViewFactory vFactory;
         private readonly ViewControllerFactory vcFactory;
 
-        private CellCollectionController cellController1;
-        private CellCollectionController cellController2;
+        private CellCollectionController regularRewardsCellController;
+        private CellCollectionController flawlessRewardsCellController;
 
         private StorySeasonCellView currentCupsCell;
         private StorySeasonCellView finishedCupsCell;
@@ -55,8 +55,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
 
         private void SetupView()
         {
-            cellController1 = new CellCollectionController(-1, null, View.RewardsCellCollection);
-            cellController2 = new CellCollectionController(-1, null, View.FlawlessCellCollection);
+            regularRewardsCellController = new CellCollectionController(-1, null, View.RewardsCellCollection);
+            flawlessRewardsCellController = new CellCollectionController(-1, null, View.FlawlessCellCollection);
 
             View.ClearRanked();
 
@@ -78,8 +78,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             // which is empty on the first load.
             if (currentCups.Length > 0)
             {
-                var firstId = currentCups[0];
-                SelectCup(firstId);
+                SelectCup(currentCups[0]);
             }
 
             // SetupView runs again after every claim, so each handler is removed before it is
@@ -181,13 +180,13 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
                 regularRewards.Add(new Cell() {ItemId = pair.Key});
             }
 
-            cellController1.Reset(regularRewards.ToArray(),
+            regularRewardsCellController.Reset(regularRewards.ToArray(),
                 (ctx) =>
                 {
                     // ctx.ItemId comes from the keys of the same dictionary, so this lookup finds
                     // the amount.
                     var cellView = vFactory.CreateMetagameItemCellViewWithValue(View.RewardsGridContent, ctx.ItemId, cup.RegularRewards[ctx.ItemId]);
-                    CellView.EnableTooltip(cellView, ctx, cellController1, Wireframe);
+                    CellView.EnableTooltip(cellView, ctx, regularRewardsCellController, Wireframe);
                     return cellView;
                 }, CellTransition.Scale);
             
@@ -199,11 +198,11 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
                 flawlessRewards.Add(new Cell() {ItemId = pair.Key});
             }
 
-            cellController2.Reset(flawlessRewards.ToArray(),
+            flawlessRewardsCellController.Reset(flawlessRewards.ToArray(),
                 (ctx) =>
                 {
                     var cellView = vFactory.CreateMetagameItemCellViewWithValue(View.FlawlessGridContent, ctx.ItemId, cup.FlawlessRewards[ctx.ItemId]);
-                    CellView.EnableTooltip(cellView, ctx, cellController2, Wireframe);
+                    CellView.EnableTooltip(cellView, ctx, flawlessRewardsCellController, Wireframe);
                     return cellView;
                 }, CellTransition.Scale);
             
