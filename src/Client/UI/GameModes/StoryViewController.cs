@@ -26,12 +26,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
         private readonly ViewFactory vFactory;
         private readonly ViewControllerFactory vcFactory;
 
-        /// <summary>
-        /// cellController1 fills the regular rewards grid and cellController2 the flawless rewards
-        /// grid.
-        /// </summary>
-        private readonly CellCollectionController cellController1;
-        private readonly CellCollectionController cellController2;
+        private readonly CellCollectionController regularRewardsCellController;
+        private readonly CellCollectionController flawlessRewardsCellController;
 
         private string selectedSeriesId;
         private string selectedCupId;
@@ -67,8 +63,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
             this.tutorialCache = tutorialCache;
             this.kartCache = kartCache;
 
-            this.cellController1 = new CellCollectionController(-1, null, this.View.RewardsCellCollection);
-            this.cellController2 = new CellCollectionController(-1, null, this.View.FlawlessCellCollection);
+            this.regularRewardsCellController = new CellCollectionController(-1, null, this.View.RewardsCellCollection);
+            this.flawlessRewardsCellController = new CellCollectionController(-1, null, this.View.FlawlessCellCollection);
 
             // Start with no series or cup selected.
             this.selectedSeriesId = string.Empty;
@@ -193,26 +189,26 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes {
             View.SetCup(cup, index, total, mostAchieved, trackData.Name, cup.TrackLaps(0), trackData.Thumbnail, cup.CCRecommended, cup.CupRequirements.MinimumTeamCC, kartCC, cup.EnergyCostPerRace);
             View.SetCupCompletion(cupCache.Record.GetCupStars(selectedCupId));
             
-            var cells1 = new List<Cell>();
+            var cells = new List<Cell>();
             // This order sets the cell order. The cell factory below looks up each amount by item
             // id in RegularRewards.
             foreach (var regularReward in cup.RegularRewards.SortByRelevanceNew())
             {
-                cells1.Add(new Cell()
+                cells.Add(new Cell()
                 {
                     ItemId = regularReward.Key
                 });
             }
             
-            cellController1.Reset(cells1.ToArray(), (CellContext ctx) =>
+            regularRewardsCellController.Reset(cells.ToArray(), (CellContext ctx) =>
             {
-                var cell1 = vFactory.CreateMetagameItemCellViewWithValue(View.RewardsGridContent, ctx.ItemId, cup.RegularRewards[ctx.ItemId]);
-                CellView.EnableTooltip(cell1, ctx, cellController1, Wireframe);
-                return cell1;
+                var cellView = vFactory.CreateMetagameItemCellViewWithValue(View.RewardsGridContent, ctx.ItemId, cup.RegularRewards[ctx.ItemId]);
+                CellView.EnableTooltip(cellView, ctx, regularRewardsCellController, Wireframe);
+                return cellView;
             }, CellTransition.Scale);
             
             // The rewards panel is hidden when the cup has no regular rewards.
-            View.SetRegularRewardsVisible(cells1.Count > 0);
+            View.SetRegularRewardsVisible(cells.Count > 0);
             View.SetFlawlessRewardsVisible(false);
         }
 
