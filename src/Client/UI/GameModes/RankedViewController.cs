@@ -276,7 +276,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             );
         }
 
-        private void OnReceiveRemoteClaimError(string obj)
+        private void OnReceiveRemoteClaimError(string error)
         {
             Wireframe.DismissRequesting();
             Wireframe.PresentPopup("Error", $"Error claiming the rewards. Try again later.", "OK");

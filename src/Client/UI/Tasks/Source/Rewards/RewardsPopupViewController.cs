@@ -197,7 +197,7 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.Rewards
                 }, OnReceiveRemoteClaimError);
         }
 
-        private void OnReceiveRemoteClaimError(string obj)
+        private void OnReceiveRemoteClaimError(string error)
         {
         }
 

@@ -226,7 +226,7 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.Tasks
             
             inventoryClient.ClaimStashRewardsById(instanceIdsToClaim, res => { OnRemoteClaim(res, instanceIdsToClaim); }, OnReceiveRemoteClaimError);
         }
-        private void OnReceiveRemoteClaimError(string obj)
+        private void OnReceiveRemoteClaimError(string error)
         {
             Wireframe.DismissRequesting();
             Wireframe.PresentPopup("Error",
