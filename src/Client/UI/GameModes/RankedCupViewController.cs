@@ -328,7 +328,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
                     
                     // The threshold is 30% of the kart's upgraded endurance; for example, a
                     // maximum of 200 warns below 60.
-                    var configValue = (float) KartPhysicsAttributes.Apply(upgradeConfig, assetsConfig.BaseConfig, profile.Kart.KartAssetData.PhysicsAttributes, profile.Kart.Quality).Endurance;
+                    var configValue = KartPhysicsAttributes.Apply(upgradeConfig, assetsConfig.BaseConfig, profile.Kart.KartAssetData.PhysicsAttributes, profile.Kart.Quality).Endurance;
                     if (configValue * 0.3f > cupCache.RankedCup.GetKartStatus(currentKartId).Endurance)
                     {
                         DisplayLowEndurancePopup();
