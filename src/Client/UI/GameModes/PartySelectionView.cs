@@ -97,8 +97,8 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
         {
             for (var index = 0; index < kartCellsBackground.Count; index++)
             {
-                var slots = kartCellsBackground[index];
-                slots.gameObject.SetActive(index < n);
+                var slotBackground = kartCellsBackground[index];
+                slotBackground.gameObject.SetActive(index < n);
             }
         }
     }
