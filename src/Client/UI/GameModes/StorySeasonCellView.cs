@@ -105,7 +105,7 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
 
         private IEnumerator AnimateTransition(int targetSize)
         {
-            var diff = 0;
+            var currentSize = 0;
             do
             {
                 yield return new WaitForEndOfFrame();
@@ -113,12 +113,12 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
                 // 336 that is 248 units, about 17 frames, with the last step clamped.
                 var valueToAdd = 15 * Math.Sign(targetSize - cellRect.sizeDelta.y);
                 cellRect.sizeDelta = new Vector2(cellRect.sizeDelta.x, Mathf.Clamp(cellRect.sizeDelta.y + valueToAdd, sizeClosed, sizeOpened));
-                diff = (int)cellRect.sizeDelta.y;
+                currentSize = (int)cellRect.sizeDelta.y;
                 if (container != null)
                 {
                     LayoutRebuilder.ForceRebuildLayoutImmediate(container);
                 }
-            } while (targetSize != diff);
+            } while (targetSize != currentSize);
         }
     }
 
