@@ -15,10 +15,10 @@ namespace BRIBEVEL.Kart.Client.UI.Gameplay
         public override void SetTutorialMode(TutorialStep tutorialStep)
         {
             base.SetTutorialMode(tutorialStep);
-            // Steering buttons show from tutorial step 2. The 99999 threshold keeps drift and
+            // Steering buttons show from TutorialStep.Steer. The 99999 threshold keeps drift and
             // brake hidden for any real step value.
-            rightButton.gameObject.SetActive((int)tutorialStep >= 2);
-            leftButton.gameObject.SetActive((int)tutorialStep >= 2);
+            rightButton.gameObject.SetActive(tutorialStep >= TutorialStep.Steer);
+            leftButton.gameObject.SetActive(tutorialStep >= TutorialStep.Steer);
             driftButton.gameObject.SetActive((int)tutorialStep >= 99999);
             brakeButton.gameObject.SetActive((int)tutorialStep >= 99999);
         }
