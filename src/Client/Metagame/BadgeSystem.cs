@@ -146,26 +146,22 @@ namespace BRIBEVEL.Kart.Client.Metagame {
         }
 
         case BadgeType.Upgrade: {
-          bool shouldUpgradeKart = metagameUtils.ShouldUpgradeKart();
-          if (!shouldUpgradeKart) { return 0; }
+          if (!metagameUtils.ShouldUpgradeKart()) { return 0; }
           return 1;
         }
 
         case BadgeType.GameMode_Event: {
-          bool shouldPlayEvent = metagameUtils.ShouldPlayEvent();
-          if (!shouldPlayEvent) { return 0; }
+          if (!metagameUtils.ShouldPlayEvent()) { return 0; }
           return 1;
         }
 
         case BadgeType.GameMode_Ranked: {
-          bool shouldPlayRanked = metagameUtils.ShouldPlayRanked();
-          if (!shouldPlayRanked) { return 0; }
+          if (!metagameUtils.ShouldPlayRanked()) { return 0; }
           return 1;
         }
 
         case BadgeType.GameMode_Story: {
-          bool shouldPlayStory = metagameUtils.ShouldPlayStory();
-          if (!shouldPlayStory) { return 0; }
+          if (!metagameUtils.ShouldPlayStory()) { return 0; }
           return 1;
         }
 
