@@ -84,8 +84,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
             // All tasks are registered before any can finish, so a cached config marked done
             // synchronously cannot complete the barrier while later names are still pending.
             foreach (var entry in hashes) {
-                var name = entry.Key;
-                taskBarrier.AddTask($"data-{name}");
+                taskBarrier.AddTask($"data-{entry.Key}");
             }
 
             foreach (var entry in hashes) {
