@@ -149,10 +149,10 @@ namespace BRIBEVEL.Kart.Client.Metagame {
                 return false;
             }
 
-            var records = gmConfig.AllStoryCupIds.ToList();
+            var storyCupIds = gmConfig.AllStoryCupIds.ToList();
             // Only cups after the next uncompleted cup are locked. The next cup itself stays open.
             // A cup missing from the story list gets index -1 and is never locked.
-            return records.IndexOf(cupId) > records.IndexOf(nextCupId);
+            return storyCupIds.IndexOf(cupId) > storyCupIds.IndexOf(nextCupId);
         }
 
         public bool IsSeasonLocked(string seasonId) {
@@ -245,10 +245,9 @@ namespace BRIBEVEL.Kart.Client.Metagame {
         }
 
 
-        public bool IsResultEnoughToProgress(string cupId, string playerId, IReadOnlyCollection<RaceResult> results) {
+        public bool IsResultNotEnoughToProgress(string cupId, string playerId, IReadOnlyCollection<RaceResult> results) {
             RaceResult playerRes = results.SingleOrDefault(r => r.PlayerId == playerId);
             // Returns true when the player is missing or placed worse than MaxPositionToProgress.
-            // That is the opposite of what the name suggests, so callers depend on this sense.
             return playerRes == null || (playerRes.Position > gmConfig.CupConfig.CupById(cupId).MaxPositionToProgress);
         }
 
