@@ -321,8 +321,7 @@ public class FacebookPlatform : ISocialPlatform
         {
             get
             {
-                IUserProfile[] _ret = _friends;
-                return _ret;
+                return _friends;
             }
         }
 
