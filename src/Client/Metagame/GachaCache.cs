@@ -149,9 +149,8 @@ namespace BRIBEVEL.Kart.Client.Metagame
         public string[] OpenableGachaIds(int soft, int hard)
         {
             var gachasIdsOpen = new List<string>();
-            var gachasItems = GachaItems;
             
-            foreach(var gachaItem in gachasItems)
+            foreach(var gachaItem in GachaItems)
             {
                 if (CanOpen(gachaItem.Value, soft, hard))
                 {
