@@ -113,12 +113,12 @@ namespace BRIBEVEL.Kart.Client.Metagame
             }
 
             DateTime startTime = TimeFormatter.ParseStringDate(data.GetWithDefault<string>("startDate", null));
-            int aDuration = data.Get<int>("availableDuration");
-            int unaDuration = data.Get<int>("unavailableDuration");
+            int availableDuration = data.Get<int>("availableDuration");
+            int unavailableDuration = data.Get<int>("unavailableDuration");
             // A cycle is available then unavailable. Example: 3600 available and 1800 unavailable
             // give a 5400 s cycle; 12000 s after start becomes 1200 s into the current cycle, so
             // it ends 2400 s from now.
-            int totalDuration = aDuration + unaDuration;
+            int totalDuration = availableDuration + unavailableDuration;
             double secondsSinceStart = AppDateTime.UtcNow.Subtract(startTime).TotalSeconds;
 
             // A zero total makes the modulo yield NaN and TimeSpan.FromSeconds throw.
@@ -130,7 +130,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
             // This is the start of the current cycle; the end adds only the available part.
             var endDateTime = AppDateTime.UtcNow.Subtract(TimeSpan.FromSeconds(secondsSinceStart));
 
-            return endDateTime.Add(TimeSpan.FromSeconds(aDuration));
+            return endDateTime.Add(TimeSpan.FromSeconds(availableDuration));
         }
 
         public int MaxPositionToProgress { get; }
@@ -168,7 +168,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
         public Series(SimpleJson.JsonObject data)
         {
             this.Id = data.Get<string>("id");
-            this.SeasonIds = data.Get<SimpleJson.JsonArray>("seasons").Select(cupId => cupId as string).ToArray();
+            this.SeasonIds = data.Get<SimpleJson.JsonArray>("seasons").Select(seasonId => seasonId as string).ToArray();
             this.Type = ConvertStringToSeriesType(data.Get<string>("type"));
         }
 
