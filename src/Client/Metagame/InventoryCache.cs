@@ -158,19 +158,19 @@ namespace BRIBEVEL.Kart.Client.Metagame
 
         private void AddLevelItem(string iId, int amount)
         {
-            if (!Items.ContainsKey(iId)) Items[iId] = (LevelItem) itemFactory.CreateLevelItem(iId, 0);
+            if (!Items.ContainsKey(iId)) Items[iId] = itemFactory.CreateLevelItem(iId, 0);
             Items[iId].Add(amount);
         }
 
         private void AddConsumableItem(string iId, int amount)
         {
-            if (!Items.ContainsKey(iId)) Items[iId] = (ConsumableItem) itemFactory.CreateConsumableItem(iId, 0);
+            if (!Items.ContainsKey(iId)) Items[iId] = itemFactory.CreateConsumableItem(iId, 0);
             Items[iId].Add(amount);
         }
 
         private void AddRankItem(string itemId, int amount, int bits, bool notify = true)
         {
-            if (!Items.ContainsKey(itemId)) Items[itemId] = (RankItem) itemFactory.CreateRankItem(itemId, 0, 0);
+            if (!Items.ContainsKey(itemId)) Items[itemId] = itemFactory.CreateRankItem(itemId, 0, 0);
 
             var item = (RankItem) Items[itemId];
             item.Add(amount);
@@ -236,9 +236,9 @@ namespace BRIBEVEL.Kart.Client.Metagame
                 var itemId = item.Key;
                 if (!Items.ContainsKey(itemId)) return false;
 
-                var currentAmount = Items[itemId];
+                var heldItem = Items[itemId];
                 var amount = item.Value;
-                if (currentAmount.Amount < amount) return false;
+                if (heldItem.Amount < amount) return false;
             }
 
             return true;
