@@ -51,8 +51,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
             // throw.
             foreach (string key in Keys.ToList())
             {
-                int newValue = this[key] * amount;
-                this[key] = newValue;
+                this[key] = this[key] * amount;
             }
         }
 
