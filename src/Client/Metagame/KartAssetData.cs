@@ -169,7 +169,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
             // One gain for the quality is shared by all attributes.
             var relativeGain = upgradeConfig.CalculateTotalGain(quality);
 
-            var attributes = new KartPhysicsAttributes
+            return new KartPhysicsAttributes
             {
                 Acceleration = ApplyAttributeLevelGain(baseAttr.Acceleration, kartModifiers.Acceleration, relativeGain, maxAttrIncrease.Acceleration),
                 Attack = ApplyAttributeLevelGain(baseAttr.Attack, kartModifiers.Attack, relativeGain, maxAttrIncrease.Attack),
@@ -182,8 +182,6 @@ namespace BRIBEVEL.Kart.Client.Metagame
                 TopSpeed = ApplyAttributeLevelGain(baseAttr.TopSpeed, kartModifiers.TopSpeed, relativeGain, maxAttrIncrease.TopSpeed),
                 Turbo = ApplyAttributeLevelGain(baseAttr.Turbo, kartModifiers.Turbo, relativeGain, maxAttrIncrease.Turbo)
             };
-
-            return attributes;
         }
         
         /// <summary>
