@@ -44,10 +44,10 @@ namespace BRIBEVEL.Kart.Client.Metagame
             // The level bits still needed to reach the target level must be covered by the level
             // items in the inventory and also paid for in soft currency at SoftCostMultiplier per
             // bit.
-            var targetLevelBits = kart.TargetLevelBits - kart.LevelBits;
-            if (targetLevelBits > availableLevelBits)
+            var missingLevelBits = kart.TargetLevelBits - kart.LevelBits;
+            if (missingLevelBits > availableLevelBits)
                 return false;
-            if (configCollection.ItemConfig.SoftCostMultiplier() * targetLevelBits > cacheCollection.PlayerCache.Soft)
+            if (configCollection.ItemConfig.SoftCostMultiplier() * missingLevelBits > cacheCollection.PlayerCache.Soft)
                 return false;
             return true;
         }
