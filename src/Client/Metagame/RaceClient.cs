@@ -63,7 +63,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
             // fails.
             playerCache.SetHandicap(playerHandicap);
             
-            var startArray = results.Select(r => new Protos.RaceResult
+            var protoResults = results.Select(r => new Protos.RaceResult
             {
                 PlayerId = r.PlayerId,
                 Position = r.Position,
@@ -79,7 +79,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
             {
                 RaceResults = new RaceResults
                 {
-                    Results = { startArray }
+                    Results = { protoResults }
                 },
                 KartId = kart.Id,
                 KartCC = kart.CC
@@ -122,11 +122,11 @@ namespace BRIBEVEL.Kart.Client.Metagame
         {
             // FirstOrDefault returns null when the local player is missing from results; the
             // endurance read below then throws before any request is sent.
-            var updatedPlayer = results.FirstOrDefault(x => x.PlayerId == playerCache.Id);
+            var playerResult = results.FirstOrDefault(x => x.PlayerId == playerCache.Id);
             
             playerCache.SetHandicap(playerHandicap);
             
-            var startArray = results.Select(r => new Protos.RaceResult
+            var protoResults = results.Select(r => new Protos.RaceResult
             {
                 PlayerId = r.PlayerId,
                 Position = r.Position,
@@ -139,11 +139,11 @@ namespace BRIBEVEL.Kart.Client.Metagame
                 CupId = cupCache.CurrentCup.CupId,
                 RaceResults = new RaceResults
                 {
-                    Results = { startArray }
+                    Results = { protoResults }
                 },
                 KartStatus = new KartStatus
                 {
-                    Endurance = updatedPlayer.Endurance,
+                    Endurance = playerResult.Endurance,
                     KartId = cupCache.CurrentCup.CurrentRaceKartId,
                 }
             };
