@@ -264,8 +264,8 @@ namespace BRIBEVEL.Kart.Client.Metagame {
 
     public static RewardMap ToRewardMap(this JsonObject rewardMapJson) {
       // A group whose value is not a JSON object becomes a null map.
-      var rewardGroups = rewardMapJson.Keys.ToDictionary(strategy => strategy,
-        strategy => rewardMapJson.GetWithDefault(strategy, (JsonObject)null)?.ToItemAmountMap());
+      var rewardGroups = rewardMapJson.Keys.ToDictionary(groupKey => groupKey,
+        groupKey => rewardMapJson.GetWithDefault(groupKey, (JsonObject)null)?.ToItemAmountMap());
       RewardMap rewardMap = new RewardMap();
       if (rewardGroups.ContainsKey("currencies")) {
         rewardMap.AddCurrencies(rewardGroups["currencies"]);
