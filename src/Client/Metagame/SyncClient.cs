@@ -64,8 +64,7 @@ namespace BRIBEVEL.Kart.Client.Metagame {
     }
 
     public void Logout(SyncProviderType provider) {
-      var sync = Get(provider);
-      sync.Logout();
+      Get(provider).Logout();
     }
 
     public void GetAccount(SyncProviderType provider, Action<PlayerRecoveryInfo> success = null,
@@ -77,9 +76,8 @@ namespace BRIBEVEL.Kart.Client.Metagame {
             playerCache.Player.PublicId, playerCache.Player.AccessToken, playerCache.Name, playerCache.Level);
           if (success != null) success(player);
         } else {
-          var sync = Get(provider);
           // The error code is dropped here; only SyncAccount acts on it.
-          sync.GetPlayer(success, delegate(string _) { if (failure != null) failure(); });
+          Get(provider).GetPlayer(success, delegate(string _) { if (failure != null) failure(); });
         }
       } else {
         if (failure != null) failure();
