@@ -112,8 +112,7 @@ namespace BRIBEVEL.Kart.Client.Metagame
 
             var taskEventData = taskEventsData.Get<JsonObject>(taskId);
             // A new event is built on every call, so its start time reflects the current clock.
-            var taskEvent = InstantiateTask(taskEventData, taskId);
-            return taskEvent;
+            return InstantiateTask(taskEventData, taskId);
         }
 
         public System.Collections.Generic.IEnumerable<string> GetIds()
