@@ -131,9 +131,9 @@ namespace BRIBEVEL.Kart.Client.UI.Inventory {
             var cells = new System.Collections.Generic.List<Cell>();
             var index = 0;
             foreach (StashItem stashItem in stash.StashByType(currentStashType)) {
-                // Index -1 means no cell is showing this item; CreateCellView sets the real index
+                // InvalidCellIndex means no cell is showing this item; CreateCellView sets the real index
                 // once the cell is built.
-                stashItem.CellIndex = -1;
+                stashItem.CellIndex = StashItem.InvalidCellIndex;
                 cells.Add(new Cell {
                     ItemId = stashItem.ItemId,
                     Index = index
