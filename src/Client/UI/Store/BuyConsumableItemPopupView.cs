@@ -42,9 +42,9 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 			itemOwned.text = string.Format("{0}/{1}", amountOwned, maxAmountOwned);
 		}
 		
-		public void SetBuyValues(int amountToSell)
+		public void SetBuyValues(int amountToBuy)
 		{
-			buyAmount.text = string.Format("{0}", amountToSell);
+			buyAmount.text = string.Format("{0}", amountToBuy);
 		}
 		
 		public void SetBuyCost(int buyCost)
