@@ -31,19 +31,19 @@ namespace BRIBEVEL.Kart.Client.UI.Store
 		public void SetupWithNeededCurrency(int neededCurrency, string currencyType = "hard")
 		{
 			this.neededCurrency = neededCurrency;
-			List<IapItem> iapList2 = iapCache.GetIaps().Values.Where((IapItem iap) => iap.Id.Contains(currencyType)).OrderBy((IapItem iap) => iap.Rewards.Currencies[currencyType]).ToList();
+			List<IapItem> sortedIaps = iapCache.GetIaps().Values.Where((IapItem iap) => iap.Id.Contains(currencyType)).OrderBy((IapItem iap) => iap.Rewards.Currencies[currencyType]).ToList();
 			int i;
-			for (i = 0; i < iapList2.Count - 1 && iapList2[i].Rewards.Currencies[currencyType] < neededCurrency; i++)
+			for (i = 0; i < sortedIaps.Count - 1 && sortedIaps[i].Rewards.Currencies[currencyType] < neededCurrency; i++)
 			{
 			}
-			iapList = new[]{ ((i - 1 < 0) ? null : iapList2[i - 1]), iapList2[i], ((i + 1 >= iapList2.Count) ? null : iapList2[i + 1]) };
-			Sprite[] array = new Sprite[3]
+			iapList = new[]{ ((i - 1 < 0) ? null : sortedIaps[i - 1]), sortedIaps[i], ((i + 1 >= sortedIaps.Count) ? null : sortedIaps[i + 1]) };
+			Sprite[] iapSprites = new Sprite[3]
 			{
 				((iapList[0] != null) ? assetsConfig.MetagameItems.TryGetItemSprite(iapList[0].SpriteId, "00_shop_default") : null),
 				((iapList[1] != null) ? assetsConfig.MetagameItems.TryGetItemSprite(iapList[1].SpriteId, "00_shop_default") : null),
 				((iapList[2] != null) ? assetsConfig.MetagameItems.TryGetItemSprite(iapList[2].SpriteId, "00_shop_default") : null)
 			};
-			View.Setup(Localization.Get("needed_more_currency"), iapList, array, OnOfferClick, Close);
+			View.Setup(Localization.Get("needed_more_currency"), iapList, iapSprites, OnOfferClick, Close);
 		}
 		
 		public override void OnPresent()
