@@ -69,9 +69,9 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.TaskInfo
         private CellView CreateCellView(CellContext cellContext)
         {
             // Items are looked up by position, so cell order must match TaskItems order.
-            var taskEvent = this.taskEvent.TaskItems[cellContext.Index];
+            var taskItem = this.taskEvent.TaskItems[cellContext.Index];
             // Example: an item worth 50 points is shown as "50 pts".
-            return vFactory.CreateTaskInfoCellView(View.CellCollectionContent, taskEvent.Description, taskEvent.Points + " pts");
+            return vFactory.CreateTaskInfoCellView(View.CellCollectionContent, taskItem.Description, taskItem.Points + " pts");
         }
         
         public bool CanSelectCell(int tag) => true;
