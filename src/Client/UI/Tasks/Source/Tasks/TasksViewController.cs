@@ -206,8 +206,8 @@ namespace BRIBEVEL.Kart.Client.UI.Tasks.Source.Tasks
         private void OnLeaderboardClick(CellView cell)
         {
             var item = cellController.AllCells()[cell.Index].ItemId;
-            var rewardPopup = vcFactory.CreateLeaderBoardPopupViewController(Wireframe, taskCache.GetTaskEvent(item));
-            rewardPopup.PresentOver(Wireframe.CurrentViewController);
+            var leaderboardPopup = vcFactory.CreateLeaderBoardPopupViewController(Wireframe, taskCache.GetTaskEvent(item));
+            leaderboardPopup.PresentOver(Wireframe.CurrentViewController);
         }
         
         /// <summary>
