@@ -7,7 +7,7 @@ namespace BRIBEVEL
     {
         public static string Model { get; private set; }
         public static string SystemVersion { get; private set; }
-        public static bool Smart { get; private set; }
+        public static bool IsRooted { get; private set; }
 
         /// <summary>
         /// Runs once, on first access to any property.
@@ -22,7 +22,7 @@ namespace BRIBEVEL
                 {
                     Model = aJavaObject.CallStatic<string>("getDeviceModel");
                     SystemVersion = aJavaObject.CallStatic<string>("getSystemVersion");
-                    Smart = aJavaObject.CallStatic<bool>("isRooted");
+                    IsRooted = aJavaObject.CallStatic<bool>("isRooted");
                 }
             }
         }
