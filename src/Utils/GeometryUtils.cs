@@ -44,10 +44,10 @@ namespace BRIBEVEL.Kart.Utils
         /// </summary>
         public static float ProjectionDistance(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
         {
-            var start = lineEnd - lineStart;
-            var closestPoint = Vector3.Project(point - lineStart, start);
+            var lineVector = lineEnd - lineStart;
+            var closestPoint = Vector3.Project(point - lineStart, lineVector);
             Debug.DrawLine(lineStart + closestPoint, lineEnd);
-            return (start - closestPoint).magnitude;
+            return (lineVector - closestPoint).magnitude;
         }
 
         /// <summary>
@@ -149,7 +149,6 @@ namespace BRIBEVEL.Kart.Utils
         /// </summary>
         public static float AreaOfPolygon(ref Vector3[] vertices)
         {
-            float area = 0f;
             float dx = 0f;
             float dy = 0f;
             float dz = 0f;
@@ -163,8 +162,7 @@ namespace BRIBEVEL.Kart.Utils
                 last = i;
             }
 
-            area = Mathf.Sqrt(dx * dx + dy * dy + dz * dz);
-            return area;
+            return Mathf.Sqrt(dx * dx + dy * dy + dz * dz);
         }
     }
 }
