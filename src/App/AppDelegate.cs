@@ -100,14 +100,12 @@ namespace BRIBEVEL.Kart.App
         {
             assetBundleLibrary = AssetBundleLibrary.GetInstance();
             assetBundleLibrary.LoadRemotes();
-            var loadProgress = assetBundleLibrary.LoadEssentials(() =>
+            return assetBundleLibrary.LoadEssentials(() =>
             {
                 gameplayAssetsFactory = new GameplayAssetsFactory(assetBundleLibrary.BundleCommon, assetBundleLibrary.BundleKartPrefabs);
                 assetsConfig.Init(assetBundleLibrary);
                 completion();
             }); 
-
-            return loadProgress;
         }
 
 		private void OnDestroy ()
