@@ -52,11 +52,11 @@ public static class Program
         SceneManager.SetActiveScene(SceneManager.CreateScene("GameScene"));
         var go = new GameObject("AppDelegate");
         go.SetActive(false);
-        var data = Path.Combine(Path.GetDirectoryName(Application.streamingAssetsPath), "BootScene", "AssetsConfig.json");
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(data), go.AddComponent<AssetsConfig>());
+        var configPath = Path.Combine(Path.GetDirectoryName(Application.streamingAssetsPath), "BootScene", "AssetsConfig.json");
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(configPath), go.AddComponent<AssetsConfig>());
         var appDelegate = go.AddComponent<AppDelegate>();
-        foreach (var prefab in typeof(AppDelegate).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.IsDefined(typeof(SerializeField))))
-            prefab.SetValue(appDelegate, Placeholder.Create(prefab.Name));
+        foreach (var field in typeof(AppDelegate).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.IsDefined(typeof(SerializeField))))
+            field.SetValue(appDelegate, Placeholder.Create(field.Name));
         go.SetActive(true);
         return appDelegate;
     }
