@@ -87,7 +87,7 @@ namespace Kart.Tests.Gameplay
                 Thread.Sleep(10);
             }
 
-            ((IControllable)dropper.GetComponent<KartPhysics>()).OnUseItem();
+            dropper.GetComponent<KartPhysics>().OnUseItem();
             input.SetActive(true);
             for (var frame = 0; victim.PhysicsAttributes.EndurancePercentage == 100f; frame++)
             {
