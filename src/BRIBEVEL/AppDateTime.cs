@@ -166,13 +166,14 @@ namespace BRIBEVEL
         {
             if (!pausing)
             {
-                // On resume, a network sync starts only when time is not yet validated.
+                // On resume, a date change clears validation first, so a network sync starts
+                // whenever time is not validated.
+                CheckTime();
+
                 if (!_validated)
                 {
                     SyncClock();
                 }
-
-                CheckTime();
             }
 
             // Runs on both pause and resume, and only saves when validated.

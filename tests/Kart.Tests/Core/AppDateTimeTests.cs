@@ -1,7 +1,10 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using BRIBEVEL;
 using BRIBEVEL.Core.Ntp;
+using GameServer;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -77,6 +80,42 @@ namespace Kart.Tests.Core
             Near(lastValid, frozen);
             Thread.Sleep(50);
             Assert.Equal(frozen, AppDateTime.UtcNow);
+        }
+
+        [Fact]
+        public void SyncsAgainWhenTheDateChangedWhilePaused()
+        {
+            var server = new Server();
+            var hostMap = Environment.GetEnvironmentVariable("KART_HOST_MAP");
+            server.Start(Path.Combine(AppContext.BaseDirectory, "data"), 0, 0);
+            Environment.SetEnvironmentVariable("KART_HOST_MAP", "clock.game-services.example=127.0.0.1:" + server.HttpsPort);
+            try
+            {
+                Relaunch();
+                RunUntilValidated();
+
+                // The device's date moves on while the game is paused; on resume the clock syncs again.
+                PlayerPrefs.SetString("DateChangedDetector_LastValidatedDate", "2000-01-01");
+                Object.FindObjectOfType<AppDateTime>().gameObject.SendMessage("OnApplicationPause", false);
+                Assert.False(AppDateTime.Validated);
+                RunUntilValidated();
+            }
+            finally
+            {
+                server.Stop();
+                Environment.SetEnvironmentVariable("KART_HOST_MAP", hostMap);
+            }
+        }
+
+        static void RunUntilValidated()
+        {
+            var clock = Stopwatch.StartNew();
+            while (!AppDateTime.Validated)
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "the clock never synced");
+                EngineLoop.Step(0.02f);
+                Thread.Sleep(5);
+            }
         }
     }
 }
