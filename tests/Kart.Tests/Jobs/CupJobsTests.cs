@@ -128,6 +128,8 @@ namespace Kart.Tests.Jobs
                 && game.Caches.InventoryCache.GetRewardFromSource(ranked.GetSource(20)) != null, 5);
             Current<RankedViewController>(game).View.OnClaimClick();
             game.RunUntil(() => game.Caches.InventoryCache.Rewards.Count == 0, 5);
+            // The view is built again after the claim, with the first current cup still shown.
+            Assert.DoesNotContain(Current<RankedViewController>(game).View.GetComponentsInChildren<Text>(), text => text.text == "CHOOSE CUP");
             Current<RankedViewController>(game).View.OnLeaderboardClick();
             game.RunUntil(() => ranked.Rank.RankIsLoaded, 5);
 

@@ -73,9 +73,9 @@ namespace BRIBEVEL.Kart.Client.UI.GameModes
             finishedCupsCell.SetTitle("Finished cups");
             View.AddRankedCell(finishedCupsCell);
             View.ResetCup();
+            selectedCupId = string.Empty;
 
-            // With no current cups nothing is selected, so selectedCupId keeps its old value,
-            // which is empty on the first load.
+            // With no current cups nothing is selected, and the panel stays on the choose-cup state.
             if (currentCups.Length > 0)
             {
                 SelectCup(currentCups[0]);
