@@ -350,10 +350,10 @@ namespace BRIBEVEL.Kart.Client.Metagame {
 
         public bool Retry() {
             if (!CanRetry) { return false; }
-            // The counter goes up after Execute, so a failure reported synchronously still sees
-            // the old count when computing its backoff.
-            Execute();
+            // The counter goes up before Execute, so a failure reported synchronously already
+            // sees this retry counted and the last retry ends in the failure path.
             Retries++;
+            Execute();
             return true;
         }
 
