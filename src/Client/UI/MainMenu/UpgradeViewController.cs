@@ -91,13 +91,19 @@ namespace BRIBEVEL.Kart.Client.UI.MainMenu
 			// by KartCacheUpdated in OnPresent.
 			SetCurrentKartId(currentKartId);
 			View.Setup(currentKartId);
-			// Handlers are added on every present and never removed in OnDismiss, so presenting
-			// the same controller twice raises each callback twice.
+			// Handlers are added on every present, each removed first, so presenting the same
+			// controller twice still raises each callback once.
+			View.KartUpgradeLevelAction -= KartUpgradeLevelCallback;
 			View.KartUpgradeLevelAction += KartUpgradeLevelCallback;
+			View.KartUpgradeRankAction -= KartUpgradeRankCallback;
 			View.KartUpgradeRankAction += KartUpgradeRankCallback;
+			View.LevelTabSelected -= LevelTabCallback;
 			View.LevelTabSelected += LevelTabCallback;
+			View.RankTabSelected -= RankTabCallback;
 			View.RankTabSelected += RankTabCallback;
+			View.KartLevelUpgradeView.RaceButtonAction -= RaceButtonCallback;
 			View.KartLevelUpgradeView.RaceButtonAction += RaceButtonCallback;
+			View.KartLevelUpgradeView.AutoSelectAction -= OnSmartSelect;
 			View.KartLevelUpgradeView.AutoSelectAction += OnSmartSelect;
 
 			//Setup cost texts default text.
