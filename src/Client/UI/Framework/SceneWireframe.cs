@@ -130,20 +130,23 @@ namespace BRIBEVEL.Kart.Client.UI.Framework
         /// <summary>
         /// Pushes the state onto the history and replaces the current root screen. It reports
         /// false, and pushes nothing, when the controller refuses to present or when the state is
-        /// already on top. A refused controller is destroyed at that point; one rejected as a
-        /// duplicate is not.
+        /// already on top. A refused or duplicate controller is destroyed at that point, and the
+        /// loading request opened under the state's name is dismissed.
         /// </summary>
         public void PresentRootViewController(SceneContext.State state, [NotNull] RootViewController viewController, Action<bool> onCompletion = null)
         {
             if (!viewController.ShouldPresent())
             {
                 viewController.DestroyView();
+                DismissLoading(state.ToString());
                 onCompletion?.Invoke(false);
                 return;
             }
             
             if (Context.Top() == state)
             {
+                viewController.DestroyView();
+                DismissLoading(state.ToString());
                 onCompletion?.Invoke(false);
                 return;
             }
